@@ -1,0 +1,12 @@
+namespace PelreZo.Properties {
+	internal sealed class Settings : global::System.Configuration.ApplicationSettingsBase {
+		
+		private static Settings defaultInstance = new Settings();
+		
+		public static Settings Default {
+			get {
+				return defaultInstance;
+			}
+		}
+	}
+}
