@@ -16,11 +16,7 @@ namespace PelreZo
 	[TypeConverter (typeof (AsciiViewConverter))]
 	public class AsciiView:EditViewBase
 	{
-		public AsciiView():this((Control)null)
-		{
-		}
-
-		public AsciiView(Control parent):base(parent)
+		public AsciiView()
 		{
 			FontColor = Color.Red;
 			HighlightColor = Color.Yellow;

@@ -7,8 +7,8 @@ namespace PelreZo
 	/// </summary>
 	public enum CaseOption
 	{
-		Upper,
-		Lower
+		Uppercase,
+		Lowercase
 	}
 
 	public enum NumberFormatOption
