@@ -31,6 +31,7 @@ namespace PelreZo
             // hexModel_ already holds a ChunkHexModel from its field initializer, so the scroll
             // range can be computed before any model is assigned.
             updateScrollBar();
+            hexModel_.DataChanged += new EventHandler<DataChangedEventArgs>(hexModel__DataChanged);
             // Each view setter subscribes RefreshHandler. The explicit update*ViewHandlers calls
             // below subscribe a second time, so every style change on these views triggers two
             // refreshes.
@@ -82,8 +83,8 @@ namespace PelreZo
                     throw new ArgumentException("BytesPerLine must be > 0");
 
                 bytesPerLine_ = value;
-                // The scroll range is not recomputed here; it catches up on the next
-                // updateScrollBar call, for example after a data change or a model swap.
+                // The line length changes the scroll range, which clamps the first line.
+                updateScrollBar();
                 Refresh();
                 if (_BytesPerLineChanged != null)
                 {
