@@ -167,5 +167,17 @@ namespace NetHexTests {
       m.ChangeData(24, new System.Text.ASCIIEncoding().GetBytes("s"));
       Assert.AreEqual(new System.Text.ASCIIEncoding().GetBytes("This is a complicated test"), m.GetData());      
     }
+
+    /// <summary>
+    /// The second insert splits the data into chunks, and the match runs across a chunk's end.
+    /// </summary>
+    [Test]
+    public void FindAcrossChunks() {
+      m.InsertData(0, ascii.GetBytes("This is not a text"));
+      m.InsertData(14, ascii.GetBytes("complicated "));
+      Assert.AreEqual(12, m.Find(ascii.GetBytes("a complicated"), 0));
+      Assert.AreEqual(12, m.Replace(ascii.GetBytes("a complicated"), ascii.GetBytes("A COMPLICATED"), 0));
+      Assert.AreEqual(ascii.GetBytes("This is not A COMPLICATED text"), m.GetData());
+    }
   }
 }

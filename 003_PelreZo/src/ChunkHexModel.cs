@@ -306,13 +306,14 @@ namespace PelreZo
 						j += fromOffset - hcTemp.Offset;
 					if (findData[0] == chunk[j])
 					{
-						// Matching stops at the chunk end, so a pattern split across two chunks is
-						// not found.
-						for (int k = 0; (k < findData.Length) && (j + k < chunk.Length); k++)
+						// The bytes are read through GetData, so a pattern split across two chunks
+						// is found.
+						byte[] candidate = GetData(hcTemp.Offset + j, findData.Length);
+						for (int k = 0; k < candidate.Length; k++)
 						{
-							if (findData[k] != chunk[j + k])
+							if (findData[k] != candidate[k])
 								break;
-							if (findData[k] == chunk[j+k] && k == findData.Length - 1)
+							if (findData[k] == candidate[k] && k == findData.Length - 1)
 								return hcTemp.Offset + j;
 						}
 					}
