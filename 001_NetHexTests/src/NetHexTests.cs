@@ -179,5 +179,43 @@ namespace NetHexTests {
       Assert.AreEqual(12, m.Replace(ascii.GetBytes("a complicated"), ascii.GetBytes("A COMPLICATED"), 0));
       Assert.AreEqual(ascii.GetBytes("This is not A COMPLICATED text"), m.GetData());
     }
+
+    /// <summary>
+    /// A miss, an empty pattern and a match before fromOffset all give -1, and Replace then
+    /// leaves the data as it was.
+    /// </summary>
+    [Test]
+    public void FindAndReplaceMisses() {
+      InsertTest();
+      Assert.AreEqual(-1, m.Find(ascii.GetBytes("x"), 0));
+      Assert.AreEqual(-1, m.Find(new byte[0], 0));
+      Assert.AreEqual(-1, m.Find(ascii.GetBytes("T"), 1));
+      Assert.AreEqual(3, m.Find(ascii.GetBytes("t"), 1));
+      Assert.AreEqual(-1, m.Replace(ascii.GetBytes("x"), ascii.GetBytes("y"), 0));
+      Assert.AreEqual(ascii.GetBytes("Test"), m.GetData());
+    }
+
+    /// <summary>
+    /// 2500 bytes make three chunks; a read across a chunk's end joins them, and a read past the
+    /// end is cut short.
+    /// </summary>
+    [Test]
+    public void SetDataAndGetData() {
+      byte[] d = new byte[2500];
+      for (int i = 0; i < d.Length; i++)
+        d[i] = (byte)(i % 251);
+      InsertTest();
+      m.SetData(d);
+      Assert.AreEqual(2500, m.Size);
+      Assert.AreEqual(new byte[] { d[998], d[999], d[1000], d[1001] }, m.GetData(998, 4));
+      Assert.AreEqual(new byte[] { d[2498], d[2499] }, m.GetData(2498, 10));
+    }
+
+    [Test]
+    [ExpectedException(typeof(ArgumentException))]
+    public void GetDataPastTheEnd() {
+      InsertTest();
+      m.GetData(5, 1);
+    }
   }
 }
