@@ -13,7 +13,7 @@ namespace NetHexTests {
   /// A NetHex that a test drives as a user does, through its protected input and paint methods.
   /// </summary>
   public class DrivenNetHex : NetHex {
-    public Bitmap Paint() {
+    public Bitmap PaintToBitmap() {
       Bitmap bitmap = new Bitmap(Width, Height);
       using (Graphics g = Graphics.FromImage(bitmap))
         OnPaint(new PaintEventArgs(g, new Rectangle(0, 0, Width, Height)));
@@ -28,7 +28,7 @@ namespace NetHexTests {
       OnKeyDown(new KeyEventArgs(keys));
     }
 
-    public void Click(int x, int y) {
+    public void ClickAt(int x, int y) {
       OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, x, y, 0));
     }
 
@@ -81,7 +81,7 @@ namespace NetHexTests {
     /// </summary>
     List<Color> panes() {
       List<Color> colours = new List<Color>();
-      using (Bitmap b = hex.Paint()) {
+      using (Bitmap b = hex.PaintToBitmap()) {
         for (int x = 0; x < b.Width; x++) {
           Color c = b.GetPixel(x, hex.Font.Height + 1);
           if (colours.Count == 0 || colours[colours.Count - 1].ToArgb() != c.ToArgb())
@@ -215,26 +215,26 @@ namespace NetHexTests {
     [Test]
     public void ClicksPlaceTheCaret() {
       hex.HexModel.SetData(new byte[40]);
-      hex.Paint().Dispose();
+      hex.PaintToBitmap().Dispose();
       // The fourth nibble of the second line.
-      hex.Click(hexPaneStart() + hex.HexView.PaddingLeft + 3 * charSize + charSize / 2, lineHeight + 1);
+      hex.ClickAt(hexPaneStart() + hex.HexView.PaddingLeft + 3 * charSize + charSize / 2, lineHeight + 1);
       Assert.AreEqual(NetHex.View.HexView, hex.ActiveView);
       Assert.AreEqual(32 + 3, hex.SelectionStart);
       // The sixth byte of the first line.
-      hex.Click(textPaneStart() + hex.AsciiView.PaddingLeft + 5 * (charSize + 1) + 1, 1);
+      hex.ClickAt(textPaneStart() + hex.AsciiView.PaddingLeft + 5 * (charSize + 1) + 1, 1);
       Assert.AreEqual(NetHex.View.AsciiView, hex.ActiveView);
       Assert.AreEqual(10, hex.SelectionStart);
       // Below the data the caret stops at its end.
-      hex.Click(textPaneStart() + hex.AsciiView.PaddingLeft + 1, 5 * lineHeight + 1);
+      hex.ClickAt(textPaneStart() + hex.AsciiView.PaddingLeft + 1, 5 * lineHeight + 1);
       Assert.AreEqual(80, hex.SelectionStart);
     }
 
     [Test]
     public void DragSelects() {
       hex.HexModel.SetData(new byte[40]);
-      hex.Paint().Dispose();
+      hex.PaintToBitmap().Dispose();
       int x = hexPaneStart() + hex.HexView.PaddingLeft + charSize / 2;
-      hex.Click(x + 2 * charSize, 1);
+      hex.ClickAt(x + 2 * charSize, 1);
       hex.Drag(x + 3 * charSize, lineHeight + 1);
       Assert.AreEqual(2, hex.SelectionStart);
       Assert.AreEqual(35 - 2, hex.SelectionLength);
@@ -267,7 +267,7 @@ namespace NetHexTests {
       hex.HexModel.SetData(new byte[3000]);
       hex.ScrollToByte(2990);
       hex.BytesPerLine = 32;
-      hex.Paint().Dispose();
+      hex.PaintToBitmap().Dispose();
     }
 
     [Test]
