@@ -181,6 +181,18 @@ namespace NetHexTests {
     }
 
     /// <summary>
+    /// A shorter replacement closes the gap, and a longer one moves the bytes after it.
+    /// </summary>
+    [Test]
+    public void ReplaceWithOtherLength() {
+      m.InsertData(0, ascii.GetBytes("This is not a text"));
+      Assert.AreEqual(8, m.Replace(ascii.GetBytes("not a"), ascii.GetBytes("no"), 0));
+      Assert.AreEqual(ascii.GetBytes("This is no text"), m.GetData());
+      Assert.AreEqual(11, m.Replace(ascii.GetBytes("text"), ascii.GetBytes("long text"), 0));
+      Assert.AreEqual(ascii.GetBytes("This is no long text"), m.GetData());
+    }
+
+    /// <summary>
     /// A miss, an empty pattern and a match before fromOffset all give -1, and Replace then
     /// leaves the data as it was.
     /// </summary>

@@ -323,15 +323,21 @@ namespace PelreZo
 		}
 
 		/// <summary>
-		/// Overwrites the first match in place with repData and returns its offset, or -1; the size
-		/// does not change, and repData must fit before the end or ChangeData throws.
+		/// Puts repData in place of the first match and returns its offset, or -1; a replacement of
+		/// the match's length is overwritten in place, one of another length moves the bytes after it.
 		/// </summary>
 		public int Replace(byte[] findData, byte[] repData, int fromOffset)
 		{
 			int	id = fromOffset;
 			if ((id = Find(findData, id)) != -1)
 			{
-				ChangeData(id, repData);
+				if (repData.Length == findData.Length)
+					ChangeData(id, repData);
+				else
+				{
+					DeleteData(id, findData.Length);
+					InsertData(id, repData);
+				}
 			}
 			else
 				return -1;
