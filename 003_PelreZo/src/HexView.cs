@@ -113,7 +113,7 @@ namespace PelreZo
 		/// Raises on change the CaseChanged event.
 		/// Gets/Sets the case used to display the HexView.
 		/// </summary>
-		[DefaultValue(typeof(CaseOption), "UPPER_CASE"), Category("NetHex"),
+		[DefaultValue(typeof(CaseOption), "Uppercase"), Category("NetHex"),
 		DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public CaseOption Case
 		{

@@ -109,10 +109,11 @@ namespace PelreZo
                 if (value == null) 
                     throw new ArgumentNullException("HexModel can't be null");
 
+                // The previous model drops its subscription, so only the new model refreshes this
+                // control.
+                hexModel_.DataChanged -= new EventHandler<DataChangedEventArgs>(hexModel__DataChanged);
                 hexModel_ = value;
                 updateScrollBar();
-                // The handler is added to the new model only. A previously assigned model keeps
-                // its subscription, so it can still trigger refreshes of this control.
                 hexModel_.DataChanged += new EventHandler<DataChangedEventArgs>(hexModel__DataChanged);
                 Refresh();
                 if (_HexModelChanged != null)
@@ -208,8 +209,8 @@ namespace PelreZo
                 if (value == null)
                     throw new ArgumentNullException("HexView can't be null");
 
-                // Handlers attached to the replaced view are left in place, so changes to the old
-                // view still refresh this control.
+                // Handlers attached to the replaced view are left in place; RefreshHandler ignores
+                // the events of a view that this control no longer shows.
                 hexView_ = value; ;
                 updateHexViewHandlers();
                 Refresh();
@@ -589,7 +590,8 @@ namespace PelreZo
 
         private void RefreshHandler(object sender, EventArgs e)
         {
-            Refresh();
+            if (sender == hexView_ || sender == addressView_ || sender == asciiView_)
+                Refresh();
         }
 
         /// <summary>
@@ -646,8 +648,8 @@ namespace PelreZo
         private void initializeCaret(int height)
         {
             caret_ = new Bitmap(12, height);
-            // The Graphics object created here is not disposed.
-            Graphics.FromImage(caret_).DrawLine(Pens.Black, 5, 0, 5, height);
+            using (Graphics caretGraphics = Graphics.FromImage(caret_))
+                caretGraphics.DrawLine(Pens.Black, 5, 0, 5, height);
         }
 
         private void caretTimer_Tick(object sender, EventArgs e)
@@ -998,10 +1000,9 @@ namespace PelreZo
                 {
                     if (selectionStart_ + selectionLength_ - verticalScrollBar.LargeChange * BytesPerLine * 2 < 0)
                     {
-                        // Because the earlier check confirmed that start + length is below one
-                        // page, the result is negative. The following check clamps the caret end
-                        // to nibble 0.
-                        selectionLength_ -= verticalScrollBar.LargeChange * BytesPerLine * 2 - (selectionStart_ + selectionLength_);
+                        // The caret end is less than one page from the start, so it stops at
+                        // nibble 0.
+                        selectionLength_ = -selectionStart_;
                         if (selectionStart_ + selectionLength_ < 0)
                         {
                             selectionLength_ = -selectionStart_;
@@ -1146,7 +1147,7 @@ namespace PelreZo
                 0;
             int asciiViewStart = hexViewStart + hexViewSize;
             int asciiViewSize = asciiView_.Visible ?
-                BytesPerLine * (charSize_ + 1) + hexView_.PaddingLeft + hexView_.PaddingRight :
+                BytesPerLine * (charSize_ + 1) + asciiView_.PaddingLeft + asciiView_.PaddingRight :
                 0;
 
             // Mouse movement left of the hex view or to the right of the views is ignored. This
@@ -1178,9 +1179,7 @@ namespace PelreZo
                     activeView_ = View.HexView;
 
                     int columnWidth = charSize_ * 2 * hexView_.BytesPerColumn + hexView_.ColumnSpacing;
-                    // The hex branch uses the unclamped e.X and e.Y, while the ASCII branch uses
-                    // the clamped mouseX and mouseY.
-                    int firstBase = e.X - hexViewStart - hexView_.PaddingLeft;
+                    int firstBase = mouseX - hexViewStart - hexView_.PaddingLeft;
                     int column = firstBase / columnWidth;
                     int byteOnColumn = (firstBase - column * columnWidth) / charSize_;
                     if (byteOnColumn < 0)
@@ -1194,7 +1193,7 @@ namespace PelreZo
 
                     int offset = column * 2 * hexView_.BytesPerColumn + byteOnColumn;
 
-                    newSelStart = firstLine_ * BytesPerLine * 2 + (e.Y / (int)lineHeight_ * 2 * BytesPerLine) + offset;
+                    newSelStart = firstLine_ * BytesPerLine * 2 + (mouseY / (int)lineHeight_ * 2 * BytesPerLine) + offset;
                 }
                 //If AsciiView
                 else if (mouseX >= asciiViewStart && asciiView_.Visible)
@@ -1317,16 +1316,19 @@ namespace PelreZo
             //Fill address view
             if (addressView_.Visible)
             {
-                e.Graphics.FillRectangle(new SolidBrush(addressView_.BackgroundColor), addressViewStart, 0, addressViewSize, this.Height);
+                using (Brush backgroundBrush = new SolidBrush(addressView_.BackgroundColor))
+                    e.Graphics.FillRectangle(backgroundBrush, addressViewStart, 0, addressViewSize, this.Height);
             }
 
             //If Hex View visible, fill it
             if (hexView_.Visible)
             {
-                e.Graphics.FillRectangle(new SolidBrush(hexView_.BackgroundColor), hexViewStart, 0, hexViewSize, this.Height);
+                using (Brush backgroundBrush = new SolidBrush(hexView_.BackgroundColor))
+                    e.Graphics.FillRectangle(backgroundBrush, hexViewStart, 0, hexViewSize, this.Height);
             }
             //Fill the Ascii view and the remaining area
-            e.Graphics.FillRectangle(new SolidBrush(asciiView_.BackgroundColor), asciiViewStart, 0, this.Width, this.Height);
+            using (Brush backgroundBrush = new SolidBrush(asciiView_.BackgroundColor))
+                e.Graphics.FillRectangle(backgroundBrush, asciiViewStart, 0, this.Width, this.Height);
 
             //Draw separator lines between address and hex, and hex and ascii
             if (addressView_.Visible && hexView_.Visible)
@@ -1385,6 +1387,8 @@ namespace PelreZo
 
                 }
             }
+            selectionHexBrush.Dispose();
+            selectionAsciiBrush.Dispose();
 
             PointF coordsNumber = new PointF(addressView_.PaddingLeft, 0);
             PointF coordsAscii = new PointF(0, 0);
@@ -1395,7 +1399,7 @@ namespace PelreZo
             Brush fontAsciiBrush = new SolidBrush(asciiView_.FontColor);
 
             //If still has stuff to print
-            for (int i = 0; i < contents.Length && i < (((int)this.Height / (int)lineHeight_) * BytesPerLine) || coordsNumber.Y <= this.Height; i += BytesPerLine)
+            for (int i = 0; i < contents.Length && (i < (((int)this.Height / (int)lineHeight_) * BytesPerLine) || coordsNumber.Y <= this.Height); i += BytesPerLine)
             {
                 //Draw address
                 if (addressView_.Visible)
@@ -1463,6 +1467,10 @@ namespace PelreZo
                 coordsNumber.Y += lineHeight_;
                 coordsAscii.Y += lineHeight_;
             }
+            fontBrush.Dispose();
+            font2Brush.Dispose();
+            fontNumberBrush.Dispose();
+            fontAsciiBrush.Dispose();
 
             //If should show the caret
             if (caretVisible_ && this.Enabled && this.Focused)
