@@ -13,7 +13,7 @@ namespace PelreZo
 	/// <summary>
 	/// Options for the display of the offsets.
 	/// </summary>
-	[TypeConverter (typeof (ExpandableObjectConverter))]
+	[TypeConverter (typeof (EnumConverter))]
 	public enum NumberFormatOptions
 	{
 		DECIMAL = 1,
@@ -41,10 +41,9 @@ namespace PelreZo
 		}
 
 		/// <summary>
-		/// The attribute gives 2 as the default, but the field starts at 8, so the designer never
-		/// treats 8 as the default and always serialises it.
+		/// Number of digits shown for each offset; 8 by default.
 		/// </summary>
-		[DefaultValue (2)]
+		[DefaultValue (8)]
 		[DesignerSerializationVisibility (DesignerSerializationVisibility.Visible)]
 		[Category ("RALBETIAHexEdit")]
 		[Description ("Number of digits used to display offsets in the AddressView.")]

@@ -46,6 +46,11 @@ namespace PelreZo
 			observers.Add(hexControl);
 		}
 
+		public void RemoveObserver(RALBETIAHexEdit hexControl)
+		{
+			observers.Remove(hexControl);
+		}
+
 		/// <summary>
 		/// Every change notifies all observers; insertions and deletions pass true so editors drop
 		/// selections that may no longer be valid.
@@ -391,15 +396,18 @@ namespace PelreZo
 					// Check whether current postion in chunk equals the first searched byte
 					if (findData[0] == chunkData[j])
 					{
+						// the candidate is read through GetData, so a match may
+						// continue in the following chunks
+						byte[] candidate = GetData(chunk.Offset+j, findData.Length);
 						// iterate over the dta to be searched
-						for (int k=0;k<findData.Length && j+k < chunkData.Length;k++)
+						for (int k=0;k<candidate.Length;k++)
 						{
 							//if a byte differs, break out of the loop
-							if (findData[k] != chunkData[j+k])
+							if (findData[k] != candidate[k])
 								break;
 							// if a byte is eq and the search is over, return
 							// first posotion of the search result
-							if (findData[k] == chunkData[j+k] && k == findData.Length-1)
+							if (findData[k] == candidate[k] && k == findData.Length-1)
 								return chunk.Offset+j;
 
 						}
@@ -424,8 +432,15 @@ namespace PelreZo
 			// search the demanded data-chunk
 			if ((currentOffset = Find(findData,currentOffset)) != -1)
 			{
-				// if data-chunk had been found, replace it
-				ChangeData(currentOffset, repData);
+				// if data-chunk had been found, replace it; a replacement
+				// of another length moves the bytes behind it
+				if (repData.Length == findData.Length)
+					ChangeData(currentOffset, repData);
+				else
+				{
+					DeleteData(currentOffset, findData.Length);
+					InsertData(currentOffset, repData);
+				}
 				
 				return currentOffset;
 			}

@@ -28,5 +28,7 @@ namespace PelreZo
 		void Clear();
 
 		void AddObserver(RALBETIAHexEdit hexControl);
+
+		void RemoveObserver(RALBETIAHexEdit hexControl);
 	}
 }

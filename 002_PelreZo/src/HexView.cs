@@ -13,7 +13,7 @@ namespace PelreZo
 	/// <summary>
 	/// Options for the display-format of the numbers.
 	/// </summary>
-	[TypeConverter (typeof (ExpandableObjectConverter))]
+	[TypeConverter (typeof (EnumConverter))]
 	public enum CaseOptions
 	{
 		UPPER_CASE = 1,

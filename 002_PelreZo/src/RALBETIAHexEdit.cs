@@ -243,13 +243,16 @@ namespace PelreZo
 		{
 			set
 			{
+				// The previous model stops notifying this control.
+				if(hexModel_ != null)
+					hexModel_.RemoveObserver(this);
 				hexModel_ = value;
 				if(hexModel_ != null)
 				{
 					int size = hexModel_.GetSize();
 					// The scroll bar has one step for each full line of data.
 					verticalScrollBar.Maximum = size / bytesPerLine_;
-                    VerticalScroll.LargeChange = this.Height / lineHeight_;
+                    verticalScrollBar.LargeChange = this.Height / lineHeight_;
 					if(verticalScrollBar.Maximum < 0)
 						verticalScrollBar.Maximum = 0;
 					// The control registers itself with the model so DataChanged runs when the
@@ -480,8 +483,8 @@ namespace PelreZo
 			caretTimer.Stop();
 			caretTimer.Start();		
 			
-			verticalScrollBar.Maximum = hexModel_.GetSize() / bytesPerLine_;
-            VerticalScroll.LargeChange = this.Height / lineHeight_;
+			verticalScrollBar.Maximum = ((hexModel_ != null)? hexModel_.GetSize() : 0) / bytesPerLine_;
+            verticalScrollBar.LargeChange = this.Height / lineHeight_;
 			if(verticalScrollBar.Maximum < 0)
 				verticalScrollBar.Maximum = 0;
 			// Only changes that say so reset the selection to an empty selection at nibble 0.
@@ -527,8 +530,8 @@ namespace PelreZo
 			// The bitmap is 12 pixels wide with a one-pixel line at x = 5; OnPaint shifts it by 6
 			// to centre that line on the caret position.
 			caret_ = new Bitmap(12, height);
-			Graphics caretGraphics = Graphics.FromImage(caret_);
-			caretGraphics.DrawLine(Pens.Black, 5, 0, 5, height);
+			using(Graphics caretGraphics = Graphics.FromImage(caret_))
+				caretGraphics.DrawLine(Pens.Black, 5, 0, 5, height);
 		}
 		
 		/// <summary>
@@ -857,12 +860,11 @@ namespace PelreZo
 			{
 				if(e.Shift)
 				{
-					// When a page up would go before nibble 0, the selection end is clamped so
-					// that start + length is never below 0.
+					// When a page up would go before nibble 0, the selection end is clamped to
+					// nibble 0.
 					if(this.selectionStart_ + this.selectionLength_ - verticalScrollBar.LargeChange * bytesPerLine_ * 2< 0)
 					{
-						this.selectionLength_ -= this.verticalScrollBar.LargeChange * this.bytesPerLine_ * 2 -
-							(this.selectionStart_ + this.selectionLength_);
+						this.selectionLength_ = -this.selectionStart_;
 						if(this.selectionStart_ + this.selectionLength_ < 0)
 							this.selectionLength_ = -this.selectionStart_;
 					}
@@ -976,7 +978,7 @@ namespace PelreZo
 		                             (this.bytesPerLine_ / this.hexView_.BytesPerColumn - 1) * this.hexView_.ColumnSpacing + this.hexView_.PaddingLeft + 
 		                             this.hexView_.PaddingRight : 0;
 		    int asciiFirst = hexLinesWidth + secondLineWidth;
-			int thirdLineWidth = this.asciiView_.Visible ? this.bytesPerLine_ * (this.charSize_ + 1) + this.hexView_.PaddingLeft + this.hexView_.PaddingRight : 0;
+			int thirdLineWidth = this.asciiView_.Visible ? this.bytesPerLine_ * (this.charSize_ + 1) + this.asciiView_.PaddingLeft + this.asciiView_.PaddingRight : 0;
 			// Moves outside the hex and ASCII columns are ignored, so dragging over the address
 			// column does nothing.
 			if(e.X < hexLinesWidth || e.X > asciiFirst + thirdLineWidth + asciiView_.PaddingLeft)
@@ -1000,7 +1002,7 @@ namespace PelreZo
 				{
 					this.activeView_ = View.HEX_VIEW;
 					int byteWidth = charSize_ * 2 * this.hexView_.BytesPerColumn + this.hexView_.ColumnSpacing;
-					int developX = e.X - hexLinesWidth - this.hexView_.PaddingLeft;
+					int developX = adjustedX - hexLinesWidth - this.hexView_.PaddingLeft;
 					int column = developX / byteWidth;
 					int nibble = (developX - column * byteWidth) / charSize_;
 					if(nibble < 0)
@@ -1008,7 +1010,7 @@ namespace PelreZo
 					if(nibble > 2 * this.hexView_.BytesPerColumn)
 						nibble = 2 * this.hexView_.BytesPerColumn;
 					int whichByte = column * 2 * this.hexView_.BytesPerColumn + nibble;
-					selEnd = 2 * this.firstLine_ * this.bytesPerLine_ + e.Y / this.lineHeight_ * 2 * this.bytesPerLine_ +
+					selEnd = 2 * this.firstLine_ * this.bytesPerLine_ + adjustedY / this.lineHeight_ * 2 * this.bytesPerLine_ +
 					                  whichByte;
 		        }
 				else if(adjustedX >= asciiFirst &&  this.asciiView_.Visible)
@@ -1097,8 +1099,7 @@ namespace PelreZo
 			byte[] data = null;
 			if(hexModel_ != null)
 				data = hexModel_.GetData(this.firstLine_ * bytesPerLine_, (this.Height / this.lineHeight_ + 1) * bytesPerLine_);
-			// With no model, an empty array lets the loops below draw only the background and the
-			// addresses.
+			// With no model, an empty array lets the loops below draw only the background.
 			if(data == null)
 				data = new byte[0];
 			
@@ -1137,15 +1138,18 @@ namespace PelreZo
 		    int asciiFirst = hexLinesWidth + secondLineWidth;
 			
 			if(this.addressView_.Visible)
-			    args.Graphics.FillRectangle(new SolidBrush(this.addressView_.BackgroundColor), 
-			                                firstLineWidth, 0, hexLinesWidth, this.Height);
+			    using(Brush backgroundBrush = new SolidBrush(this.addressView_.BackgroundColor))
+			        args.Graphics.FillRectangle(backgroundBrush, 
+			                                    firstLineWidth, 0, hexLinesWidth, this.Height);
 			if(this.hexView_.Visible)
-			    args.Graphics.FillRectangle(new SolidBrush(this.hexView_.BackgroundColor), hexLinesWidth,
-			                                0 , secondLineWidth, this.Height);
+			    using(Brush backgroundBrush = new SolidBrush(this.hexView_.BackgroundColor))
+			        args.Graphics.FillRectangle(backgroundBrush, hexLinesWidth,
+			                                    0 , secondLineWidth, this.Height);
 			// The ASCII background spans to the right edge so the space beyond the last column is
 			// filled.
-			args.Graphics.FillRectangle(new SolidBrush(this.asciiView_.BackgroundColor), asciiFirst, 0, 
-			                            this.Width, this.Height);
+			using(Brush backgroundBrush = new SolidBrush(this.asciiView_.BackgroundColor))
+			    args.Graphics.FillRectangle(backgroundBrush, asciiFirst, 0, 
+			                                this.Width, this.Height);
 			                                      
 			if(this.addressView_.Visible && this.hexView_.Visible)
 			    args.Graphics.DrawLine(Pens.Black, hexLinesWidth, 0, hexLinesWidth, this.Height);
@@ -1195,6 +1199,8 @@ namespace PelreZo
 				    }
 			    }
 			}
+			hexBrush.Dispose();
+			asciiBrush.Dispose();
 			// Draw User Data
 			PointF startHexPoint = new PointF(this.addressView_.PaddingLeft, 0);
 			PointF startTextPoint = new PointF(0, 0);
@@ -1203,9 +1209,9 @@ namespace PelreZo
 			Brush secondColorBrush = new SolidBrush(this.hexView_.FontColor2);			
 			Brush addressBrush = new SolidBrush(this.addressView_.FontColor);
 			Brush textBrush = new SolidBrush(this.asciiView_.FontColor);
-			// The loop keeps going until the lines reach the bottom of the control, so the address
-			// column is filled even past the end of the data.
-			for(int i = 0; i < data.Length && i < this.Height / this.lineHeight_ * bytesPerLine_ || startHexPoint.Y <= this.Height ; i+= this.BytesPerLine)
+			// The loop draws the lines that hold data, down to the partly visible line at the
+			// bottom of the control.
+			for(int i = 0; i < data.Length && (i < this.Height / this.lineHeight_ * bytesPerLine_ || startHexPoint.Y <= this.Height) ; i+= this.BytesPerLine)
 			{
 					
 				if(this.addressView_.Visible)
@@ -1253,6 +1259,10 @@ namespace PelreZo
                 startHexPoint.Y += this.lineHeight_;
 				startTextPoint.Y += this.lineHeight_;
 	        }
+			firstColorBrush.Dispose();
+			secondColorBrush.Dispose();
+			addressBrush.Dispose();
+			textBrush.Dispose();
 			
 			// The caret is drawn only on blink ticks, and only while the control is enabled and
 			// has the focus.

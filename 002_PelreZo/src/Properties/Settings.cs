@@ -9,7 +9,7 @@ namespace PelreZo.Properties
 	{
 		/// <summary>
 		/// Created lazily on first access; the null check is repeated inside the lock so two
-		/// threads cannot both create an instance.
+		/// threads cannot both create an instance, and the lock is released either way.
 		/// </summary>
 		private static Settings m_Value;
 		
@@ -34,6 +34,8 @@ namespace PelreZo.Properties
 							System.Threading.Monitor.Exit(m_SyncObject);
 						}
 					}
+					else
+						System.Threading.Monitor.Exit(m_SyncObject);
 				}
 				return m_Value;
 			}
