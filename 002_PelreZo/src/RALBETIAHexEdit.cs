@@ -864,7 +864,7 @@ namespace PelreZo
 					// nibble 0.
 					if(this.selectionStart_ + this.selectionLength_ - verticalScrollBar.LargeChange * bytesPerLine_ * 2< 0)
 					{
-						this.selectionLength_ = -this.selectionStart_;
+						this.selectionLength_ -= this.verticalScrollBar.LargeChange * this.bytesPerLine_ * 2;
 						if(this.selectionStart_ + this.selectionLength_ < 0)
 							this.selectionLength_ = -this.selectionStart_;
 					}

@@ -1000,9 +1000,9 @@ namespace PelreZo
                 {
                     if (selectionStart_ + selectionLength_ - verticalScrollBar.LargeChange * BytesPerLine * 2 < 0)
                     {
-                        // The caret end is less than one page from the start, so it stops at
-                        // nibble 0.
-                        selectionLength_ = -selectionStart_;
+                        // A whole page back passes nibble 0, so the check below clamps the caret
+                        // end there.
+                        selectionLength_ -= verticalScrollBar.LargeChange * BytesPerLine * 2;
                         if (selectionStart_ + selectionLength_ < 0)
                         {
                             selectionLength_ = -selectionStart_;
