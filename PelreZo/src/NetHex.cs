@@ -211,7 +211,7 @@ namespace PelreZo
 
                 // Handlers attached to the replaced view are left in place; RefreshHandler ignores
                 // the events of a view that this control no longer shows.
-                hexView_ = value; ;
+                hexView_ = value;
                 updateHexViewHandlers();
                 Refresh();
                 if (_HexViewChanged != null)
@@ -545,7 +545,7 @@ namespace PelreZo
             verticalScrollBar.Maximum = HexModel.Size / BytesPerLine;
             // LargeChange is the number of whole lines that fit in the control, which is also the
             // step used by Page Up and Page Down.
-            verticalScrollBar.LargeChange = (int)(this.Height / lineHeight_);
+            verticalScrollBar.LargeChange = this.Height / lineHeight_;
             if (verticalScrollBar.Maximum < 0)
             {
                 verticalScrollBar.Maximum = 0;
@@ -669,7 +669,7 @@ namespace PelreZo
                 verticalScrollBar.LargeChange = 0;
                 return;
             }
-            verticalScrollBar.LargeChange = (int)(this.Height / lineHeight_);
+            verticalScrollBar.LargeChange = this.Height / lineHeight_;
         }
 
         /// <summary>
@@ -712,7 +712,7 @@ namespace PelreZo
                 default:
                     // The ASCII view shows one cell per byte, each charSize+1 pixels wide, so both
                     // nibbles of a byte map to the same cell.
-                    int xCoord2 = asciiViewStart + (int)asciiView_.PaddingLeft + (selPos / 2) % BytesPerLine * (charSize + 1);
+                    int xCoord2 = asciiViewStart + asciiView_.PaddingLeft + (selPos / 2) % BytesPerLine * (charSize + 1);
                     return new PointF(xCoord2, yCoord);
             }
         }
@@ -1100,7 +1100,7 @@ namespace PelreZo
                     // Nibbles before the visible area, plus full rows down to the click, plus the
                     // position on the row. For example, with firstLine_ 2, 16 bytes per line, a
                     // click on row 1 and offset 5, the result is 64 + 32 + 5 = 101.
-                    selectionStart_ = (firstLine_ * BytesPerLine * 2) + (e.Y / (int)lineHeight_ * 2 * BytesPerLine) + offset;
+                    selectionStart_ = (firstLine_ * BytesPerLine * 2) + (e.Y / lineHeight_ * 2 * BytesPerLine) + offset;
                 }
                 //If Ascii View
                 else if (e.X >= asciiViewStart && asciiView_.Visible)
@@ -1109,7 +1109,7 @@ namespace PelreZo
 
                     // An ASCII click selects the first nibble of the clicked byte, so the result
                     // is always even.
-                    selectionStart_ = (firstLine_ * BytesPerLine * 2) + (e.Y / (int)lineHeight_ * 2 * BytesPerLine) + (2 * ((e.X - asciiViewStart - (int)asciiView_.PaddingLeft) / (int)(charSize_ + 1)));
+                    selectionStart_ = (firstLine_ * BytesPerLine * 2) + (e.Y / lineHeight_ * 2 * BytesPerLine) + (2 * ((e.X - asciiViewStart - asciiView_.PaddingLeft) / (charSize_ + 1)));
                 }
                 int size = hexModel_ != null ? hexModel_.Size : 0;
                 if (selectionStart_ < 0)
@@ -1193,14 +1193,14 @@ namespace PelreZo
 
                     int offset = column * 2 * hexView_.BytesPerColumn + byteOnColumn;
 
-                    newSelStart = firstLine_ * BytesPerLine * 2 + (mouseY / (int)lineHeight_ * 2 * BytesPerLine) + offset;
+                    newSelStart = firstLine_ * BytesPerLine * 2 + (mouseY / lineHeight_ * 2 * BytesPerLine) + offset;
                 }
                 //If AsciiView
                 else if (mouseX >= asciiViewStart && asciiView_.Visible)
                 {
                     activeView_ = View.AsciiView;
 
-                    newSelStart = firstLine_ * BytesPerLine * 2 + (mouseY / (int)lineHeight_ * 2 * BytesPerLine) + (2 * ((mouseX - asciiViewStart - (int)asciiView_.PaddingLeft) / (int)(charSize_ + 1)));
+                    newSelStart = firstLine_ * BytesPerLine * 2 + (mouseY / lineHeight_ * 2 * BytesPerLine) + (2 * ((mouseX - asciiViewStart - asciiView_.PaddingLeft) / (charSize_ + 1)));
                 }
                 int size = hexModel_ != null ? hexModel_.Size : 0;
                 if (newSelStart < 0)
@@ -1221,7 +1221,7 @@ namespace PelreZo
                     selectionLength_ = -selectionStart_;
                 }
 
-                if (selectionStart_ + selectionLength_ >= (firstLine_ * (2 * BytesPerLine) + ((this.Height / (int)lineHeight_) * (2 * BytesPerLine))))
+                if (selectionStart_ + selectionLength_ >= (firstLine_ * (2 * BytesPerLine) + ((this.Height / lineHeight_) * (2 * BytesPerLine))))
                 {
                     firstLine_++;
                     verticalScrollBar.Value += 1;
@@ -1275,7 +1275,7 @@ namespace PelreZo
             {
                 // This fetches enough bytes for every line that fits in the control, plus one
                 // partly visible line at the bottom.
-                contents = hexModel_.GetData(firstLine_ * BytesPerLine, (int)((this.Height / lineHeight_ + 1) * BytesPerLine));
+                contents = hexModel_.GetData(firstLine_ * BytesPerLine, (this.Height / lineHeight_ + 1) * BytesPerLine);
             }
 
             if (contents == null)
@@ -1399,7 +1399,7 @@ namespace PelreZo
             Brush fontAsciiBrush = new SolidBrush(asciiView_.FontColor);
 
             //If still has stuff to print
-            for (int i = 0; i < contents.Length && (i < (((int)this.Height / (int)lineHeight_) * BytesPerLine) || coordsNumber.Y <= this.Height); i += BytesPerLine)
+            for (int i = 0; i < contents.Length && (i < ((this.Height / lineHeight_) * BytesPerLine) || coordsNumber.Y <= this.Height); i += BytesPerLine)
             {
                 //Draw address
                 if (addressView_.Visible)
@@ -1421,7 +1421,7 @@ namespace PelreZo
                         Brush fontHexBrush = null;
                         // Odd-numbered columns use FontColor2, so neighboring columns alternate in
                         // color.
-                        if (j / (int)hexView_.BytesPerColumn != 0 && (j / (int)hexView_.BytesPerColumn) % 2 == 1)
+                        if (j / hexView_.BytesPerColumn != 0 && (j / hexView_.BytesPerColumn) % 2 == 1)
                         {
                             fontHexBrush = font2Brush;
                         }
@@ -1430,7 +1430,7 @@ namespace PelreZo
                             fontHexBrush = fontBrush;
                         }
 
-                        if (j != 0 && j % (int)hexView_.BytesPerColumn == 0)
+                        if (j != 0 && j % hexView_.BytesPerColumn == 0)
                         {
                             coordsNumber.X += hexView_.ColumnSpacing;
                         }
