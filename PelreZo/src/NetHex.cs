@@ -1081,22 +1081,22 @@ namespace PelreZo
                     activeView_ = View.HexView;
 
                     int columnWidth = charSize_ * 2 * hexView_.BytesPerColumn + hexView_.ColumnSpacing;
-                    int firstBase = e.X - hexViewStart - hexView_.PaddingLeft;
-                    int column = firstBase / columnWidth;
+                    int xInHexView = e.X - hexViewStart - hexView_.PaddingLeft;
+                    int column = xInHexView / columnWidth;
                     // This is the nibble index within the column. It is clamped to
                     // 2*BytesPerColumn so that a click in the column gap goes to the first nibble
                     // of the next column.
-                    int byteOnColumn = (firstBase - column * columnWidth) / charSize_;
-                    if (byteOnColumn < 0)
+                    int nibbleOnColumn = (xInHexView - column * columnWidth) / charSize_;
+                    if (nibbleOnColumn < 0)
                     {
-                        byteOnColumn = 0;
+                        nibbleOnColumn = 0;
                     }
-                    if (byteOnColumn > 2 * hexView_.BytesPerColumn)
+                    if (nibbleOnColumn > 2 * hexView_.BytesPerColumn)
                     {
-                        byteOnColumn = 2 * hexView_.BytesPerColumn;
+                        nibbleOnColumn = 2 * hexView_.BytesPerColumn;
                     }
 
-                    int offset = column * 2 * hexView_.BytesPerColumn + byteOnColumn;
+                    int offset = column * 2 * hexView_.BytesPerColumn + nibbleOnColumn;
                     // Nibbles before the visible area, plus full rows down to the click, plus the
                     // position on the row. For example, with firstLine_ 2, 16 bytes per line, a
                     // click on row 1 and offset 5, the result is 64 + 32 + 5 = 101.
@@ -1171,7 +1171,7 @@ namespace PelreZo
 
             if (e.Button == MouseButtons.Left)
             {
-                int newSelStart = 0;
+                int selectionEnd = 0;
 
                 //If Hex view
                 if (mouseX >= hexViewStart && mouseX <= asciiViewStart && hexView_.Visible)
@@ -1179,42 +1179,42 @@ namespace PelreZo
                     activeView_ = View.HexView;
 
                     int columnWidth = charSize_ * 2 * hexView_.BytesPerColumn + hexView_.ColumnSpacing;
-                    int firstBase = mouseX - hexViewStart - hexView_.PaddingLeft;
-                    int column = firstBase / columnWidth;
-                    int byteOnColumn = (firstBase - column * columnWidth) / charSize_;
-                    if (byteOnColumn < 0)
+                    int xInHexView = mouseX - hexViewStart - hexView_.PaddingLeft;
+                    int column = xInHexView / columnWidth;
+                    int nibbleOnColumn = (xInHexView - column * columnWidth) / charSize_;
+                    if (nibbleOnColumn < 0)
                     {
-                        byteOnColumn = 0;
+                        nibbleOnColumn = 0;
                     }
-                    if (byteOnColumn > 2 * hexView_.BytesPerColumn)
+                    if (nibbleOnColumn > 2 * hexView_.BytesPerColumn)
                     {
-                        byteOnColumn = 2 * hexView_.BytesPerColumn;
+                        nibbleOnColumn = 2 * hexView_.BytesPerColumn;
                     }
 
-                    int offset = column * 2 * hexView_.BytesPerColumn + byteOnColumn;
+                    int offset = column * 2 * hexView_.BytesPerColumn + nibbleOnColumn;
 
-                    newSelStart = firstLine_ * BytesPerLine * 2 + (mouseY / lineHeight_ * 2 * BytesPerLine) + offset;
+                    selectionEnd = firstLine_ * BytesPerLine * 2 + (mouseY / lineHeight_ * 2 * BytesPerLine) + offset;
                 }
                 //If AsciiView
                 else if (mouseX >= asciiViewStart && asciiView_.Visible)
                 {
                     activeView_ = View.AsciiView;
 
-                    newSelStart = firstLine_ * BytesPerLine * 2 + (mouseY / lineHeight_ * 2 * BytesPerLine) + (2 * ((mouseX - asciiViewStart - asciiView_.PaddingLeft) / (charSize_ + 1)));
+                    selectionEnd = firstLine_ * BytesPerLine * 2 + (mouseY / lineHeight_ * 2 * BytesPerLine) + (2 * ((mouseX - asciiViewStart - asciiView_.PaddingLeft) / (charSize_ + 1)));
                 }
                 int size = hexModel_ != null ? hexModel_.Size : 0;
-                if (newSelStart < 0)
+                if (selectionEnd < 0)
                 {
-                    newSelStart = 0;
+                    selectionEnd = 0;
                 }
-                if (newSelStart > 2 * size)
+                if (selectionEnd > 2 * size)
                 {
-                    newSelStart = 2 * size;
+                    selectionEnd = 2 * size;
                 }
 
                 // The length may be negative, which means the selection runs backwards from the
                 // anchor.
-                selectionLength_ = newSelStart - selectionStart_;
+                selectionLength_ = selectionEnd - selectionStart_;
 
                 if (selectionStart_ + selectionLength_ < 0)
                 {
