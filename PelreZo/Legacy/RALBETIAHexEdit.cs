@@ -575,16 +575,16 @@ namespace PelreZo
 		/// <returns>A PointF object with it's ordinate ( x | y) properties.</returns>
 		private PointF selPosToScreenCoordinates(int selPos, View view, int charSize)
 		{			
-			int firstLineWidth = this.addressView_.Visible ? 
+			int addressViewSize = this.addressView_.Visible ? 
 									 this.addressView_.AddressBytes * this.charSize_ + this.addressView_.PaddingLeft + this.addressView_.PaddingRight : 0;
-		   int hexLinesWidth = firstLineWidth;
+		   int hexViewStart = addressViewSize;
 		   // Hex column width: two characters per byte, plus a gap between each pair of columns,
 		   // plus padding. Example: 16 bytes, 4 per column and a 10-pixel gap give 3 gaps, so 30
 		   // pixels of spacing.
-		   int secondLineWidth = this.hexView_.Visible ? 2 * this.bytesPerLine_ * this.charSize_ + 
+		   int hexViewSize = this.hexView_.Visible ? 2 * this.bytesPerLine_ * this.charSize_ + 
 		                             (this.bytesPerLine_ / this.hexView_.BytesPerColumn - 1) * this.hexView_.ColumnSpacing + this.hexView_.PaddingLeft + 
 		                             this.hexView_.PaddingRight : 0;
-		   int asciiFirst = hexLinesWidth + secondLineWidth;
+		   int asciiViewStart = hexViewStart + hexViewSize;
 		   
 		   int visibleStart = 2 * this.firstLine_ * this.bytesPerLine_;
 		   // This is the visible row as a pixel offset. Positions above the first visible line
@@ -593,14 +593,14 @@ namespace PelreZo
 		   if(view == View.HEX_VIEW)
 		   {
 				int column = selPos % (2 * this.bytesPerLine_);
-		        int x = hexLinesWidth + this.hexView_.PaddingLeft + column * charSize;
+		        int x = hexViewStart + this.hexView_.PaddingLeft + column * charSize;
 				// Adds one column gap for each full column to the left of this nibble.
 				x += column / (this.hexView_.BytesPerColumn * 2) * this.hexView_.ColumnSpacing;
 		        
 		        return new PointF(x, line);
 			}
 		   
-		    int originalX = asciiFirst + this.asciiView_.PaddingLeft;
+		    int originalX = asciiViewStart + this.asciiView_.PaddingLeft;
 		    // In the ASCII view both nibbles of a byte map to the same character cell.
 		    originalX += ((selPos / 2) % this.bytesPerLine_) * (charSize + 1);
 		    
@@ -669,14 +669,14 @@ namespace PelreZo
 					{
 						// The current byte is read first so the nibble that is not typed keeps its
 						// old value.
-						byte[] bytep = hexModel_.GetData((this.selectionStart_ + this.selectionLength_) / 2, 1);
+						byte[] oldByte = hexModel_.GetData((this.selectionStart_ + this.selectionLength_) / 2, 1);
 						char newNibble;
 						if(char.IsDigit(e.KeyChar))
 							newNibble = (char)(e.KeyChar - '0');
 						else
 							newNibble = (char)(char.ToUpper(e.KeyChar) - 'A' + 10);
 						
-						char oldNibble = Convert.ToChar(bytep[0]);
+						char oldNibble = Convert.ToChar(oldByte[0]);
 						char newValue;
 						// An even caret nibble is the high half of its byte. Example: old byte
 						// 0x3C with 'A' typed gives 0xAC on an even nibble and 0x3A on an odd one.
@@ -909,43 +909,43 @@ namespace PelreZo
 		private void RALBETIAHexEdit_MouseDown(object sender, MouseEventArgs e)
 		{		
 
-			int firstLineWidth = this.addressView_.Visible ? 
+			int addressViewSize = this.addressView_.Visible ? 
 									 this.addressView_.AddressBytes * this.charSize_ + this.addressView_.PaddingLeft + this.addressView_.PaddingRight : 0;
-			int hexLinesWidth = firstLineWidth;
+			int hexViewStart = addressViewSize;
 			
-			int secondLineWidth = this.hexView_.Visible ? 2 * this.bytesPerLine_ * this.charSize_ + 
+			int hexViewSize = this.hexView_.Visible ? 2 * this.bytesPerLine_ * this.charSize_ + 
 		                             (this.bytesPerLine_ / this.hexView_.BytesPerColumn - 1) * this.hexView_.ColumnSpacing + this.hexView_.PaddingLeft + 
 		                             this.hexView_.PaddingRight : 0;
-		    int asciiFirst = hexLinesWidth + secondLineWidth;
+		    int asciiViewStart = hexViewStart + hexViewSize;
 					
 			if(e.Button == MouseButtons.Left)
 			{				
-				if(e.X >= hexLinesWidth && e.X <= asciiFirst && this.hexView_.Visible)
+				if(e.X >= hexViewStart && e.X <= asciiViewStart && this.hexView_.Visible)
 				{
 					this.activeView_ = View.HEX_VIEW;
-					int byteWidth = charSize_ * 2 * this.hexView_.BytesPerColumn + this.hexView_.ColumnSpacing;
-					int developX = e.X - hexLinesWidth - this.hexView_.PaddingLeft;
-					int column = developX / byteWidth;
-					int nibble = (developX - column * byteWidth) / charSize_;
+					int columnWidth = charSize_ * 2 * this.hexView_.BytesPerColumn + this.hexView_.ColumnSpacing;
+					int xInHexView = e.X - hexViewStart - this.hexView_.PaddingLeft;
+					int column = xInHexView / columnWidth;
+					int nibble = (xInHexView - column * columnWidth) / charSize_;
 					// The nibble is clamped so a click in the column gap or the padding maps to
 					// the nearest valid nibble of that column.
 					if(nibble < 0)
 						nibble = 0;
 					if(nibble > 2 * this.hexView_.BytesPerColumn)
 						nibble = 2 * this.hexView_.BytesPerColumn;
-					int whichByte = column * 2 * this.hexView_.BytesPerColumn + nibble;
+					int offset = column * 2 * this.hexView_.BytesPerColumn + nibble;
 					// Selection positions count nibbles from the start of the data: the lines
 					// scrolled past, then the clicked row, then the nibble within the row.
 					selectionStart_ = 2 * this.firstLine_ * this.bytesPerLine_ + e.Y / this.lineHeight_ * 2 * this.bytesPerLine_ +
-					                  whichByte;
+					                  offset;
 				}
-				else if(e.X >= asciiFirst && this.asciiView_.Visible)
+				else if(e.X >= asciiViewStart && this.asciiView_.Visible)
 				{
 					this.activeView_ = View.ASCII_VIEW;
 					// Each ASCII cell is charSize_ + 1 pixels wide and stands for a byte, so the
 					// result is doubled to get the byte's first nibble.
 					selectionStart_ = 2 * this.firstLine_ * this.bytesPerLine_ + e.Y / this.lineHeight_ * 2 * this.bytesPerLine_ + 
-					                  2 * ((e.X - asciiFirst - asciiView_.PaddingLeft) / (this.charSize_ + 1));
+					                  2 * ((e.X - asciiViewStart - asciiView_.PaddingLeft) / (this.charSize_ + 1));
 				}
 				int dataSize = hexModel_ != null ? this.hexModel_.GetSize() : 0;
 					
@@ -971,17 +971,17 @@ namespace PelreZo
 		/// <param name="e">Event arguments.</param>
 		private void RALBETIAHexEdit_MouseMove(object sender, MouseEventArgs e)
 		{			
-			int firstLineWidth = addressView_.Visible ? 
+			int addressViewSize = addressView_.Visible ? 
 									 addressView_.AddressBytes * this.charSize_ + addressView_.PaddingLeft + addressView_.PaddingRight : 0;
-			int hexLinesWidth = firstLineWidth;
-			int secondLineWidth = hexView_.Visible ? 2 * this.bytesPerLine_ * this.charSize_ + 
+			int hexViewStart = addressViewSize;
+			int hexViewSize = hexView_.Visible ? 2 * this.bytesPerLine_ * this.charSize_ + 
 		                             (this.bytesPerLine_ / this.hexView_.BytesPerColumn - 1) * this.hexView_.ColumnSpacing + this.hexView_.PaddingLeft + 
 		                             this.hexView_.PaddingRight : 0;
-		    int asciiFirst = hexLinesWidth + secondLineWidth;
-			int thirdLineWidth = this.asciiView_.Visible ? this.bytesPerLine_ * (this.charSize_ + 1) + this.asciiView_.PaddingLeft + this.asciiView_.PaddingRight : 0;
+		    int asciiViewStart = hexViewStart + hexViewSize;
+			int asciiViewSize = this.asciiView_.Visible ? this.bytesPerLine_ * (this.charSize_ + 1) + this.asciiView_.PaddingLeft + this.asciiView_.PaddingRight : 0;
 			// Moves outside the hex and ASCII columns are ignored, so dragging over the address
 			// column does nothing.
-			if(e.X < hexLinesWidth || e.X > asciiFirst + thirdLineWidth + asciiView_.PaddingLeft)
+			if(e.X < hexViewStart || e.X > asciiViewStart + asciiViewSize + asciiView_.PaddingLeft)
 				return;
 			// The pointer is clamped to the control so a drag that leaves it still maps to an edge
 			// line or column.
@@ -997,27 +997,27 @@ namespace PelreZo
 			if(e.Button == MouseButtons.Left)
 			{
 				int selEnd = 0; 
-				if(adjustedX >= hexLinesWidth &&
-				   adjustedX <= asciiFirst && this.hexView_.Visible)
+				if(adjustedX >= hexViewStart &&
+				   adjustedX <= asciiViewStart && this.hexView_.Visible)
 				{
 					this.activeView_ = View.HEX_VIEW;
-					int byteWidth = charSize_ * 2 * this.hexView_.BytesPerColumn + this.hexView_.ColumnSpacing;
-					int developX = adjustedX - hexLinesWidth - this.hexView_.PaddingLeft;
-					int column = developX / byteWidth;
-					int nibble = (developX - column * byteWidth) / charSize_;
+					int columnWidth = charSize_ * 2 * this.hexView_.BytesPerColumn + this.hexView_.ColumnSpacing;
+					int xInHexView = adjustedX - hexViewStart - this.hexView_.PaddingLeft;
+					int column = xInHexView / columnWidth;
+					int nibble = (xInHexView - column * columnWidth) / charSize_;
 					if(nibble < 0)
 						nibble = 0;
 					if(nibble > 2 * this.hexView_.BytesPerColumn)
 						nibble = 2 * this.hexView_.BytesPerColumn;
-					int whichByte = column * 2 * this.hexView_.BytesPerColumn + nibble;
+					int offset = column * 2 * this.hexView_.BytesPerColumn + nibble;
 					selEnd = 2 * this.firstLine_ * this.bytesPerLine_ + adjustedY / this.lineHeight_ * 2 * this.bytesPerLine_ +
-					                  whichByte;
+					                  offset;
 		        }
-				else if(adjustedX >= asciiFirst &&  this.asciiView_.Visible)
+				else if(adjustedX >= asciiViewStart &&  this.asciiView_.Visible)
 				{
 					this.activeView_ = View.ASCII_VIEW;
 					selEnd = 2 * this.firstLine_ * this.bytesPerLine_ + adjustedY / this.lineHeight_ * 2 * this.bytesPerLine_ + 
-					         2 * ((adjustedX - asciiFirst - asciiView_.PaddingLeft) / (this.charSize_ + 1));
+					         2 * ((adjustedX - asciiViewStart - asciiView_.PaddingLeft) / (this.charSize_ + 1));
 				}
 				int dataSize = hexModel_ != null ? this.hexModel_.GetSize() : 0;
 				
@@ -1119,42 +1119,40 @@ namespace PelreZo
 					addressFormat = string.Format("{{0:d{0}}}", addressView_.AddressBytes);
 				}
 		    
-            SizeF f = new SizeF();
             // The width of "00" minus the width of "0" gives the advance of one monospaced
             // character without the string's outer spacing. The result is stored for the mouse and
             // caret code, so those only have it after the first paint.
-            f = args.Graphics.MeasureString("0", this.font_, 0, StringFormat.GenericTypographic);
-            SizeF m = new SizeF();
-            m = args.Graphics.MeasureString("00", this.font_, 0, StringFormat.GenericTypographic);
-            this.charSize_ = (int)(m.Width - f.Width);
+            SizeF oneSize = args.Graphics.MeasureString("0", this.font_, 0, StringFormat.GenericTypographic);
+            SizeF twoSize = args.Graphics.MeasureString("00", this.font_, 0, StringFormat.GenericTypographic);
+            this.charSize_ = (int)(twoSize.Width - oneSize.Width);
             
             // Draw background
-            int firstLineWidth = 0;
-            int hexLinesWidth = this.addressView_.Visible ? 
+            int addressViewStart = 0;
+            int hexViewStart = this.addressView_.Visible ? 
 									this.addressView_.AddressBytes * this.charSize_ + this.addressView_.PaddingLeft + this.addressView_.PaddingRight : 0;
-			int secondLineWidth = this.hexView_.Visible ? 2 * this.bytesPerLine_ * this.charSize_ + 
+			int hexViewSize = this.hexView_.Visible ? 2 * this.bytesPerLine_ * this.charSize_ + 
 		                              (this.bytesPerLine_ / this.hexView_.BytesPerColumn - 1) * this.hexView_.ColumnSpacing + this.hexView_.PaddingLeft + 
 		                               this.hexView_.PaddingRight : 0;
-		    int asciiFirst = hexLinesWidth + secondLineWidth;
+		    int asciiViewStart = hexViewStart + hexViewSize;
 			
 			if(this.addressView_.Visible)
 			    using(Brush backgroundBrush = new SolidBrush(this.addressView_.BackgroundColor))
 			        args.Graphics.FillRectangle(backgroundBrush, 
-			                                    firstLineWidth, 0, hexLinesWidth, this.Height);
+			                                    addressViewStart, 0, hexViewStart, this.Height);
 			if(this.hexView_.Visible)
 			    using(Brush backgroundBrush = new SolidBrush(this.hexView_.BackgroundColor))
-			        args.Graphics.FillRectangle(backgroundBrush, hexLinesWidth,
-			                                    0 , secondLineWidth, this.Height);
+			        args.Graphics.FillRectangle(backgroundBrush, hexViewStart,
+			                                    0 , hexViewSize, this.Height);
 			// The ASCII background spans to the right edge so the space beyond the last column is
 			// filled.
 			using(Brush backgroundBrush = new SolidBrush(this.asciiView_.BackgroundColor))
-			    args.Graphics.FillRectangle(backgroundBrush, asciiFirst, 0, 
+			    args.Graphics.FillRectangle(backgroundBrush, asciiViewStart, 0, 
 			                                this.Width, this.Height);
 			                                      
 			if(this.addressView_.Visible && this.hexView_.Visible)
-			    args.Graphics.DrawLine(Pens.Black, hexLinesWidth, 0, hexLinesWidth, this.Height);
+			    args.Graphics.DrawLine(Pens.Black, hexViewStart, 0, hexViewStart, this.Height);
 			if(this.hexView_.Visible && this.asciiView_.Visible)
-			    args.Graphics.DrawLine(Pens.Black, asciiFirst, 0, asciiFirst, this.Height);
+			    args.Graphics.DrawLine(Pens.Black, asciiViewStart, 0, asciiViewStart, this.Height);
 			
 			// Draw the highlight background for the selection
 			int selLength = this.selectionLength_ < 0 ? -this.selectionLength_ : this.selectionLength_;
@@ -1217,8 +1215,8 @@ namespace PelreZo
 				if(this.addressView_.Visible)
 				    args.Graphics.DrawString(string.Format(addressFormat, this.firstLine_ * bytesPerLine_ + i), font_,
 				                         addressBrush, startHexPoint, StringFormat.GenericTypographic);
-				startHexPoint.X = hexLinesWidth + this.hexView_.PaddingLeft;
-				startTextPoint.X = asciiFirst + asciiView_.PaddingLeft;
+				startHexPoint.X = hexViewStart + this.hexView_.PaddingLeft;
+				startTextPoint.X = asciiViewStart + asciiView_.PaddingLeft;
 				
 				for(int j = 0; j < BytesPerLine && i + j < data.Length; j++)
 				{
