@@ -164,9 +164,9 @@ namespace PelreZo
 				{
 					HexChunk hcTemp = hexChunks.Values[i];
 					byte[] data = hcTemp.Data;
-					int offset2 = hcTemp.Offset;
+					int chunkOffset = hcTemp.Offset;
 					hexChunks.RemoveAt(i);
-					InsertInChunks(offset2 + offset, data);
+					InsertInChunks(chunkOffset + offset, data);
 				}
 			}
 			else
@@ -175,9 +175,9 @@ namespace PelreZo
 				{
 					HexChunk hcTemp = hexChunks.Values[i];
 					byte[] data = hcTemp.Data;
-					int offset2 = hcTemp.Offset;
+					int chunkOffset = hcTemp.Offset;
 					hexChunks.RemoveAt(i);
-					InsertInChunks(offset2 + offset, data);
+					InsertInChunks(chunkOffset + offset, data);
 				}
 			}
 		}

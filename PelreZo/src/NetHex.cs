@@ -712,8 +712,8 @@ namespace PelreZo
                 default:
                     // The ASCII view shows one cell per byte, each charSize+1 pixels wide, so both
                     // nibbles of a byte map to the same cell.
-                    int xCoord2 = asciiViewStart + asciiView_.PaddingLeft + (selPos / 2) % BytesPerLine * (charSize + 1);
-                    return new PointF(xCoord2, yCoord);
+                    int asciiXCoord = asciiViewStart + asciiView_.PaddingLeft + (selPos / 2) % BytesPerLine * (charSize + 1);
+                    return new PointF(asciiXCoord, yCoord);
             }
         }
 
@@ -1376,13 +1376,13 @@ namespace PelreZo
 
                     if (hexView_.Visible)
                     {
-                        PointF coord1 = selPosToScreenCoordinates(selectionStart + i, View.HexView, charSize_);
-                        e.Graphics.FillRectangle(selectionHexBrush, coord1.X, coord1.Y, charSize_, font_.Height);
+                        PointF hexPoint = selPosToScreenCoordinates(selectionStart + i, View.HexView, charSize_);
+                        e.Graphics.FillRectangle(selectionHexBrush, hexPoint.X, hexPoint.Y, charSize_, font_.Height);
                     }
                     if (asciiView_.Visible)
                     {
-                        PointF coord2 = selPosToScreenCoordinates(selectionStart + i, View.AsciiView, charSize_);
-                        e.Graphics.FillRectangle(selectionAsciiBrush, coord2.X, coord2.Y, charSize_ + 1, font_.Height);
+                        PointF asciiPoint = selPosToScreenCoordinates(selectionStart + i, View.AsciiView, charSize_);
+                        e.Graphics.FillRectangle(selectionAsciiBrush, asciiPoint.X, asciiPoint.Y, charSize_ + 1, font_.Height);
                     }
 
                 }
