@@ -35,7 +35,7 @@ namespace PelreZo
 		}
 
 		private int bytesPerColumn_ = 2;
-		private int columnSpacing = 8;
+		private int columnSpacing_ = 8;
 		private CaseOptions case_ = CaseOptions.UPPER_CASE;
 		private Color fontColor2_ = Color.Navy;
 
@@ -71,11 +71,11 @@ namespace PelreZo
 		[Description ("Space between two columns in the HexView.")]
 		public int ColumnSpacing
 		{
-			get { return columnSpacing; }
+			get { return columnSpacing_; }
 			set
 			{
 				// Negative spacing is clamped to 0.
-				columnSpacing = (value<0?0:value);
+				columnSpacing_ = (value<0?0:value);
 				if (parent_ != null)
 					parent_.Refresh();
 			}

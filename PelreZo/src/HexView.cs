@@ -19,7 +19,7 @@ namespace PelreZo
 		/// <summary>
 		/// Gap between columns; zero is rejected along with negatives.
 		/// </summary>
-		int columnSpacing = 8;
+		int columnSpacing_ = 8;
 		CaseOption case_;
 		/// <summary>
 		/// The second font colour for alternate columns, so neighbouring groups can be told apart.
@@ -97,12 +97,12 @@ namespace PelreZo
 		 Category("NetHex"), DesignerSerializationVisibility(DesignerSerializationVisibility.Visible)]
 		public int ColumnSpacing
 		{
-			get { return columnSpacing; }
+			get { return columnSpacing_; }
 			set 
 			{
 				if (value <= 0)
 					throw new ArgumentException("ColumnSpacing must be > 0");
-				columnSpacing = value; 
+				columnSpacing_ = value; 
 				if (columnSpacingChanged_ != null)
 					columnSpacingChanged_(this, new EventArgs());
 			}
