@@ -691,11 +691,11 @@ namespace PelreZo
                 0;
             int asciiViewStart = hexViewStart + hexViewSize;
 
-            int firstByteInFirstLine = 2 * firstLine_ * BytesPerLine;
+            int firstNibbleInFirstLine = 2 * firstLine_ * BytesPerLine;
 
             // The row is relative to the first visible line. Positions above it give a negative y,
             // and callers draw there anyway.
-            int yCoord = ((selPos - firstByteInFirstLine) / (2 * BytesPerLine)) * lineHeight_;
+            int yCoord = ((selPos - firstNibbleInFirstLine) / (2 * BytesPerLine)) * lineHeight_;
 
             switch (view)
             {
@@ -729,12 +729,12 @@ namespace PelreZo
             {
                 // Clearing the low bit moves an odd nibble position back to the start of its byte,
                 // so a typed character always replaces the whole byte.
-                int offsetInBytes = (selectionStart_ + selectionLength_) & ~1;
+                int caretByteStart = (selectionStart_ + selectionLength_) & ~1;
                 //Don't allow insertion of data after end
-                if (offsetInBytes < size * CHARACTERS_PER_BYTE)
+                if (caretByteStart < size * CHARACTERS_PER_BYTE)
                 {
                     //Update data
-                    hexModel_.ChangeData(offsetInBytes / 2, new byte[] { (byte)e.KeyChar });
+                    hexModel_.ChangeData(caretByteStart / 2, new byte[] { (byte)e.KeyChar });
                     // The model's own DataChanged event has already caused a repaint by this
                     // point.
                     if (_ValueChanged != null)
@@ -742,7 +742,7 @@ namespace PelreZo
                         _ValueChanged(this, new EventArgs());
                     }
                     //Move selection cursor
-                    selectionStart_ = offsetInBytes + CHARACTERS_PER_BYTE;
+                    selectionStart_ = caretByteStart + CHARACTERS_PER_BYTE;
                     // The caret moves one byte forward. It scrolls one line when it passes the
                     // last fully visible line.
                     selectionLength_ = 0;
