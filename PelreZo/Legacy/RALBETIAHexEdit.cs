@@ -589,7 +589,7 @@ namespace PelreZo
 		   int visibleStart = 2 * this.firstLine_ * this.bytesPerLine_;
 		   // This is the visible row as a pixel offset. Positions above the first visible line
 		   // give a negative result.
-		   int line = (selPos - visibleStart) / (2 * this.bytesPerLine_) * this.lineHeight_;
+		   int y = (selPos - visibleStart) / (2 * this.bytesPerLine_) * this.lineHeight_;
 		   if(view == View.HEX_VIEW)
 		   {
 				int column = selPos % (2 * this.bytesPerLine_);
@@ -597,14 +597,14 @@ namespace PelreZo
 				// Adds one column gap for each full column to the left of this nibble.
 				x += column / (this.hexView_.BytesPerColumn * 2) * this.hexView_.ColumnSpacing;
 		        
-		        return new PointF(x, line);
+		        return new PointF(x, y);
 			}
 		   
-		    int originalX = asciiViewStart + this.asciiView_.PaddingLeft;
+		    int asciiX = asciiViewStart + this.asciiView_.PaddingLeft;
 		    // In the ASCII view both nibbles of a byte map to the same character cell.
-		    originalX += ((selPos / 2) % this.bytesPerLine_) * (charSize + 1);
+		    asciiX += ((selPos / 2) % this.bytesPerLine_) * (charSize + 1);
 		    
-		    return new PointF(originalX, line);
+		    return new PointF(asciiX, y);
 		}
 		
 		#endregion
@@ -1180,19 +1180,19 @@ namespace PelreZo
 				    if(i != 0 && (selStart + i) % (2 * this.bytesPerLine_) != 0 && (selStart + i) % (2 * this.bytesPerLine_) %
 				       (2 * this.hexView_.BytesPerColumn) == 0 && this.hexView_.Visible)
 				    {
-				    	PointF oPoint = selPosToScreenCoordinates(selStart + i - 1, View.HEX_VIEW, this.charSize_);
-				    	args.Graphics.FillRectangle(hexBrush, (int)oPoint.X + this.charSize_, (int)oPoint.Y,
+				    	PointF prevPoint = selPosToScreenCoordinates(selStart + i - 1, View.HEX_VIEW, this.charSize_);
+				    	args.Graphics.FillRectangle(hexBrush, prevPoint.X + this.charSize_, prevPoint.Y,
 				    	                            this.hexView_.ColumnSpacing, this.font_.Height);
 			    	}
 				    if(this.hexView_.Visible)
 				    {
 					    PointF hexPoint = selPosToScreenCoordinates(selStart + i, View.HEX_VIEW, this.charSize_);
-				    	args.Graphics.FillRectangle(hexBrush, (int)hexPoint.X, (int)hexPoint.Y, this.charSize_, this.font_.Height);
+				    	args.Graphics.FillRectangle(hexBrush, hexPoint.X, hexPoint.Y, this.charSize_, this.font_.Height);
 				    }
 				    if(this.asciiView_.Visible)
 				    {
 				    	PointF asciiPoint = selPosToScreenCoordinates(selStart + i, View.ASCII_VIEW, this.charSize_);
-					    args.Graphics.FillRectangle(asciiBrush, (int)asciiPoint.X, (int)asciiPoint.Y, this.charSize_ + 1,
+					    args.Graphics.FillRectangle(asciiBrush, asciiPoint.X, asciiPoint.Y, this.charSize_ + 1,
 					                                this.font_.Height);
 				    }
 			    }
