@@ -9,7 +9,7 @@ namespace PelreZo
 	/// </summary>
 	public class ChunkHexModel: IHexModel
 	{
-		SortedList<int, HexChunk> hexChunks = new SortedList<int, HexChunk>();
+		SortedList<int, HexChunk> hexChunks_ = new SortedList<int, HexChunk>();
 
 		public ChunkHexModel()
 		{
@@ -17,7 +17,7 @@ namespace PelreZo
 
 		public void Clear()
 		{
-			hexChunks = new SortedList<int, HexChunk>();
+			hexChunks_ = new SortedList<int, HexChunk>();
 		}
 
 		/// <summary>
@@ -29,10 +29,10 @@ namespace PelreZo
 			if (offset < 0)
 				throw new ArgumentException(string.Format(Constants.MustBeNonNegative, "Offset"));
 			int currentLength = 0;
-			for(int i = 0; i < hexChunks.Count; i++)
+			for(int i = 0; i < hexChunks_.Count; i++)
 			{
-				int chunkOffset = hexChunks.Keys[i];
-				HexChunk hcTemp = hexChunks.Values[i];
+				int chunkOffset = hexChunks_.Keys[i];
+				HexChunk hcTemp = hexChunks_.Values[i];
 				if ((offset >= chunkOffset) && (offset < chunkOffset + hcTemp.Length))
 				{
 					return i;
@@ -42,7 +42,7 @@ namespace PelreZo
 			// Offsets past the end are rejected, but offset == total size is allowed.
 			if (offset > currentLength)
 				throw new ArgumentException(string.Format(Constants.TooLarge, "Offset"));
-			return hexChunks.Count;
+			return hexChunks_.Count;
 		}
 
 		/// <summary>
@@ -60,7 +60,7 @@ namespace PelreZo
 				Array.Copy(data, i, tempData, 0, copySize);
 				// SortedList.Add throws if a chunk already starts at this key, so callers must
 				// first remove or move chunks that would collide.
-				hexChunks.Add(offset + i, new HexChunk(offset + i, tempData));
+				hexChunks_.Add(offset + i, new HexChunk(offset + i, tempData));
 				i += copySize;
 			}
 		}
@@ -69,12 +69,12 @@ namespace PelreZo
 		{
 			get
 			{
-				int iTotal = 0;
-				foreach (KeyValuePair<int, HexChunk> pair in hexChunks)
+				int size = 0;
+				foreach (KeyValuePair<int, HexChunk> pair in hexChunks_)
 				{
-					iTotal += pair.Value.Length;
+					size += pair.Value.Length;
 				}
-				return iTotal;
+				return size;
 			}
 		}
 
@@ -91,9 +91,9 @@ namespace PelreZo
 			int dataSize = newdata.Length;
 			int id = GetNextChunk(minOffset);
 			int i = 0;
-			for (int chunkId = id; (chunkId < hexChunks.Count) && (i < dataSize); chunkId++)
+			for (int chunkId = id; (chunkId < hexChunks_.Count) && (i < dataSize); chunkId++)
 			{
-				HexChunk hcTemp = hexChunks.Values[chunkId];
+				HexChunk hcTemp = hexChunks_.Values[chunkId];
 				byte[] tempData = hcTemp.Data;
 				// On the first chunk this is the position inside it; on later chunks it comes to
 				// zero, because i has grown by exactly the bytes before that chunk.
@@ -122,9 +122,9 @@ namespace PelreZo
 			int id = GetNextChunk(minOffset);
 			byte[] data = new byte[len];
 			int cnt = 0;
-			for (int i = id; (i < hexChunks.Count) && (cnt < len); i++)
+			for (int i = id; (i < hexChunks_.Count) && (cnt < len); i++)
 			{
-				HexChunk hcTemp = hexChunks.Values[i];
+				HexChunk hcTemp = hexChunks_.Values[i];
 				byte[] tempData = hcTemp.Data;
 				int copyStart = minOffset - hcTemp.Offset + cnt;
 				int copySize = len - cnt > tempData.Length - copyStart ? tempData.Length - copyStart : len - cnt;
@@ -160,23 +160,23 @@ namespace PelreZo
 			// chunks not yet moved and never hits an existing key.
 			if (offset > 0)
 			{
-				for (int i = hexChunks.Count - 1; i >= id; i--)
+				for (int i = hexChunks_.Count - 1; i >= id; i--)
 				{
-					HexChunk hcTemp = hexChunks.Values[i];
+					HexChunk hcTemp = hexChunks_.Values[i];
 					byte[] data = hcTemp.Data;
 					int chunkOffset = hcTemp.Offset;
-					hexChunks.RemoveAt(i);
+					hexChunks_.RemoveAt(i);
 					InsertInChunks(chunkOffset + offset, data);
 				}
 			}
 			else
 			{
-				for (int i = id; i < hexChunks.Count; i++)
+				for (int i = id; i < hexChunks_.Count; i++)
 				{
-					HexChunk hcTemp = hexChunks.Values[i];
+					HexChunk hcTemp = hexChunks_.Values[i];
 					byte[] data = hcTemp.Data;
 					int chunkOffset = hcTemp.Offset;
-					hexChunks.RemoveAt(i);
+					hexChunks_.RemoveAt(i);
 					InsertInChunks(chunkOffset + offset, data);
 				}
 			}
@@ -192,14 +192,14 @@ namespace PelreZo
 			if (data == null)
 				throw new ArgumentException(string.Format(Constants.ParameterCantBeNull, "Data"));
 			int id = GetNextChunk(offset);
-			if (id == hexChunks.Count)
+			if (id == hexChunks_.Count)
 			{
 				InsertInChunks(offset, data);
 				if (dataChanged_ != null)
 					dataChanged_(this, new DataChangedEventArgs(true));
 				return;
 			}
-			HexChunk hcTemp = hexChunks.Values[id];
+			HexChunk hcTemp = hexChunks_.Values[id];
 			byte[] originalData = hcTemp.Data;
 			byte[] tempData = hcTemp.Data;
 			int tempOffset = hcTemp.Offset;
@@ -213,7 +213,7 @@ namespace PelreZo
 				off = tempData.Length;
 				insertSize += originalData.Length - tempData.Length;
 				Array.Copy(originalData, 0, tempData, 0, tempData.Length);
-				hexChunks.RemoveAt(id);
+				hexChunks_.RemoveAt(id);
 				InsertInChunks(tempOffset, tempData);
 				// Later chunks move first so the keys for the new data and tail are free when they
 				// are added.
@@ -242,15 +242,15 @@ namespace PelreZo
 			if (offset + length > this.Size)
 				throw new ArgumentException(Constants.InvalidRange);
 			int id = GetNextChunk(offset);
-			if (id == hexChunks.Count)
+			if (id == hexChunks_.Count)
 				return;
 			int dataLength = length;
 
 			// Walks backward so removing and re-keying chunks does not shift the indices still to
 			// visit.
-			for (int i = hexChunks.Count - 1; i >= id; i--)
+			for (int i = hexChunks_.Count - 1; i >= id; i--)
 			{
-				HexChunk hcTemp = hexChunks.Values[i];
+				HexChunk hcTemp = hexChunks_.Values[i];
 				// A chunk is touched when it lies wholly inside the range or holds the range's
 				// end.
 				if (((hcTemp.Offset >= offset) && (hcTemp.Offset + hcTemp.Length <= offset + dataLength))
@@ -267,7 +267,7 @@ namespace PelreZo
 					byte[] data = new byte[startShift + endShift];
 					Array.Copy(hcTemp.Data, 0, data, 0, startShift);
 					Array.Copy(hcTemp.Data, hcTemp.Data.Length - endShift, data, startShift, endShift);
-					hexChunks.RemoveAt(i);
+					hexChunks_.RemoveAt(i);
 					if (data.Length != 0)
 					{
 						InsertInChunks(hCOffset, data);
@@ -296,9 +296,9 @@ namespace PelreZo
 			
 			int idx = GetNextChunk(fromOffset);
 			
-			for (int i = idx; i < hexChunks.Count; i++)
+			for (int i = idx; i < hexChunks_.Count; i++)
 			{
-				HexChunk hcTemp = hexChunks.Values[i];
+				HexChunk hcTemp = hexChunks_.Values[i];
 				byte[] chunk = hcTemp.Data;
 				for (int j = 0; j < chunk.Length; j++)
 				{
