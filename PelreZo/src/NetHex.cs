@@ -534,7 +534,7 @@ namespace PelreZo
             firstLine_ = offset / BytesPerLine;
             // Setting Value raises ValueChanged, which also writes firstLine_ and repaints.
             verticalScrollBar.Value = firstLine_;
-            selectionStart_ = 2 * offset;
+            selectionStart_ = CHARACTERS_PER_BYTE * offset;
             selectionLength_ = 0;
             Refresh();
         }
@@ -687,32 +687,32 @@ namespace PelreZo
             // For example, with 16 bytes per line, charSize_ 7, BytesPerColumn 4 and ColumnSpacing
             // 5, the hex content is 2*16*7 + (4-1)*5 = 239 pixels before padding.
             int hexViewSize = hexView_.Visible ?
-                2 * BytesPerLine * charSize_ + (BytesPerLine / hexView_.BytesPerColumn - 1) * hexView_.ColumnSpacing + hexView_.PaddingLeft + hexView_.PaddingRight :
+                CHARACTERS_PER_BYTE * BytesPerLine * charSize_ + (BytesPerLine / hexView_.BytesPerColumn - 1) * hexView_.ColumnSpacing + hexView_.PaddingLeft + hexView_.PaddingRight :
                 0;
             int asciiViewStart = hexViewStart + hexViewSize;
 
-            int firstNibbleInFirstLine = 2 * firstLine_ * BytesPerLine;
+            int firstNibbleInFirstLine = CHARACTERS_PER_BYTE * firstLine_ * BytesPerLine;
 
             // The row is relative to the first visible line. Positions above it give a negative y,
             // and callers draw there anyway.
-            int yCoord = ((selPos - firstNibbleInFirstLine) / (2 * BytesPerLine)) * lineHeight_;
+            int yCoord = ((selPos - firstNibbleInFirstLine) / (CHARACTERS_PER_BYTE * BytesPerLine)) * lineHeight_;
 
             switch (view)
             {
                 case View.HexView:
                 {
-                    int posOnRow = selPos % (2 * BytesPerLine);
+                    int posOnRow = selPos % (CHARACTERS_PER_BYTE * BytesPerLine);
                     int xCoord = hexViewStart + hexView_.PaddingLeft + posOnRow * charSize;
                     // Extra spacing is added once for each full column boundary the nibble has
                     // passed on this row.
-                    xCoord += (posOnRow / (hexView_.BytesPerColumn * 2)) * hexView_.ColumnSpacing;
+                    xCoord += (posOnRow / (hexView_.BytesPerColumn * CHARACTERS_PER_BYTE)) * hexView_.ColumnSpacing;
                     return new PointF(xCoord, yCoord);
                 }
                 case View.AsciiView:
                 default:
                     // The ASCII view shows one cell per byte, each charSize+1 pixels wide, so both
                     // nibbles of a byte map to the same cell.
-                    int asciiXCoord = asciiViewStart + asciiView_.PaddingLeft + (selPos / 2) % BytesPerLine * (charSize + 1);
+                    int asciiXCoord = asciiViewStart + asciiView_.PaddingLeft + (selPos / CHARACTERS_PER_BYTE) % BytesPerLine * (charSize + 1);
                     return new PointF(asciiXCoord, yCoord);
             }
         }
@@ -734,7 +734,7 @@ namespace PelreZo
                 if (caretByteStart < size * CHARACTERS_PER_BYTE)
                 {
                     //Update data
-                    hexModel_.ChangeData(caretByteStart / 2, new byte[] { (byte)e.KeyChar });
+                    hexModel_.ChangeData(caretByteStart / CHARACTERS_PER_BYTE, new byte[] { (byte)e.KeyChar });
                     // The model's own DataChanged event has already caused a repaint by this
                     // point.
                     if (_ValueChanged != null)
@@ -748,7 +748,7 @@ namespace PelreZo
                     selectionLength_ = 0;
                     // Only firstLine_ is incremented here. The scroll bar change then sets
                     // firstLine_ again from Value, which keeps the two in step.
-                    if (selectionStart_ + selectionLength_ > 2 * firstLine_ * BytesPerLine + this.Height / lineHeight_ * (2 * BytesPerLine))
+                    if (selectionStart_ + selectionLength_ > CHARACTERS_PER_BYTE * firstLine_ * BytesPerLine + this.Height / lineHeight_ * (CHARACTERS_PER_BYTE * BytesPerLine))
                     {
                         firstLine_++;
                         verticalScrollBar.Value += 1;
@@ -771,9 +771,9 @@ namespace PelreZo
                     // The write position is the caret, at start plus length, and not the start of
                     // the selection. Positions at or past the end of the data are ignored, so this
                     // view never appends data.
-                    if (selectionStart_ + selectionLength_ < size * 2)
+                    if (selectionStart_ + selectionLength_ < size * CHARACTERS_PER_BYTE)
                     {
-                        byte[] oldByte = hexModel_.GetData((selectionStart_ + selectionLength_) / 2, 1);
+                        byte[] oldByte = hexModel_.GetData((selectionStart_ + selectionLength_) / CHARACTERS_PER_BYTE, 1);
                         char newChar;
                         if (char.IsDigit(e.KeyChar))
                         {
@@ -788,7 +788,7 @@ namespace PelreZo
                         // An even nibble is the high half of the byte. For example, typing 'A'
                         // over 0x3C at an even position stores 0xAC, and at an odd position stores
                         // 0x3A.
-                        if ((selectionStart_ + selectionLength_) % 2 == 0)
+                        if ((selectionStart_ + selectionLength_) % CHARACTERS_PER_BYTE == 0)
                         {
                             toBeSaved = (char)((newChar << 4) | (oldChar & 0xF));
                         }
@@ -798,7 +798,7 @@ namespace PelreZo
                         }
 
                         //Update data
-                        hexModel_.ChangeData((selectionStart_ + selectionLength_) / 2, new byte[] { (byte)toBeSaved });
+                        hexModel_.ChangeData((selectionStart_ + selectionLength_) / CHARACTERS_PER_BYTE, new byte[] { (byte)toBeSaved });
                         if (_ValueChanged != null)
                         {
                             _ValueChanged(this, new EventArgs());
@@ -808,7 +808,7 @@ namespace PelreZo
                         selectionStart_ = selectionStart_ + selectionLength_ + 1;
                         selectionLength_ = 0;
 
-                        if (selectionStart_ + selectionLength_ > 2 * firstLine_ * BytesPerLine + this.Height / lineHeight_ * (2 * BytesPerLine))
+                        if (selectionStart_ + selectionLength_ > CHARACTERS_PER_BYTE * firstLine_ * BytesPerLine + this.Height / lineHeight_ * (CHARACTERS_PER_BYTE * BytesPerLine))
                         {
                             firstLine_++;
                             verticalScrollBar.Value += 1;
@@ -844,12 +844,12 @@ namespace PelreZo
             {
                 if (e.Shift)
                 {
-                    if (selectionStart_ + selectionLength_ < 2 * bytesInData)
+                    if (selectionStart_ + selectionLength_ < CHARACTERS_PER_BYTE * bytesInData)
                     {
                         selectionLength_++;
                         // In the ASCII view each arrow press moves a whole byte, which is two
                         // nibbles.
-                        if (activeView_ == View.AsciiView && selectionStart_ + selectionLength_ < 2 * bytesInData)
+                        if (activeView_ == View.AsciiView && selectionStart_ + selectionLength_ < CHARACTERS_PER_BYTE * bytesInData)
                         {
                             selectionLength_++;
                         }
@@ -857,18 +857,18 @@ namespace PelreZo
                 }
                 else
                 {
-                    if (selectionStart_ < 2 * bytesInData)
+                    if (selectionStart_ < CHARACTERS_PER_BYTE * bytesInData)
                     {
                         selectionStart_++;
                     }
-                    if (activeView_ == View.AsciiView && selectionStart_ < 2 * bytesInData)
+                    if (activeView_ == View.AsciiView && selectionStart_ < CHARACTERS_PER_BYTE * bytesInData)
                     {
                         selectionStart_++;
                     }
                 }
                 // These bounds checks do not consider the scroll bar's range. Setting Value
                 // outside Minimum to Maximum throws ArgumentOutOfRangeException.
-                if (selectionStart_ + selectionLength_ >= 2 * firstLine_ * BytesPerLine + this.Height / lineHeight_ * (2 * BytesPerLine))
+                if (selectionStart_ + selectionLength_ >= CHARACTERS_PER_BYTE * firstLine_ * BytesPerLine + this.Height / lineHeight_ * (CHARACTERS_PER_BYTE * BytesPerLine))
                 {
                     verticalScrollBar.Value += 1;
                 }
@@ -899,7 +899,7 @@ namespace PelreZo
                         selectionStart_--;
                     }
                 }
-                if (selectionStart_ + selectionLength_ < 2 * firstLine_ * BytesPerLine)
+                if (selectionStart_ + selectionLength_ < CHARACTERS_PER_BYTE * firstLine_ * BytesPerLine)
                 {
                     verticalScrollBar.Value -= 1;
                 }
@@ -910,20 +910,20 @@ namespace PelreZo
                 {
                     // A Shift-Up that would cross the start of the data is ignored rather than
                     // clamped.
-                    if (selectionStart_ + selectionLength_ - BytesPerLine * 2 < 0)
+                    if (selectionStart_ + selectionLength_ - BytesPerLine * CHARACTERS_PER_BYTE < 0)
                         return;
 
-                    selectionLength_ -= BytesPerLine * 2;
+                    selectionLength_ -= BytesPerLine * CHARACTERS_PER_BYTE;
                 }
                 else
                 {
-                    if (selectionStart_ - BytesPerLine * 2 < 0)
+                    if (selectionStart_ - BytesPerLine * CHARACTERS_PER_BYTE < 0)
                         return;
 
-                    selectionStart_ -= BytesPerLine * 2;
+                    selectionStart_ -= BytesPerLine * CHARACTERS_PER_BYTE;
                 }
 
-                if (selectionStart_ + selectionLength_ < 2 * firstLine_ * BytesPerLine)
+                if (selectionStart_ + selectionLength_ < CHARACTERS_PER_BYTE * firstLine_ * BytesPerLine)
                 {
                     verticalScrollBar.Value -= 1;
                 }
@@ -932,25 +932,25 @@ namespace PelreZo
             {
                 if (e.Shift)
                 {
-                    selectionLength_ += BytesPerLine * 2;
+                    selectionLength_ += BytesPerLine * CHARACTERS_PER_BYTE;
                     // Shift-Down is clamped so the caret end stops at the end of the data.
-                    if (selectionStart_ + selectionLength_ > 2 * bytesInData)
+                    if (selectionStart_ + selectionLength_ > CHARACTERS_PER_BYTE * bytesInData)
                     {
-                        selectionLength_ = 2 * bytesInData - selectionStart_;
+                        selectionLength_ = CHARACTERS_PER_BYTE * bytesInData - selectionStart_;
                     }
-                    if (selectionStart_ + selectionLength_ > firstLine_ * (2 * BytesPerLine) + this.Height / lineHeight_ * (2 * BytesPerLine))
+                    if (selectionStart_ + selectionLength_ > firstLine_ * (CHARACTERS_PER_BYTE * BytesPerLine) + this.Height / lineHeight_ * (CHARACTERS_PER_BYTE * BytesPerLine))
                     {
                         verticalScrollBar.Value += 1;
                     }
                 }
                 else
                 {
-                    selectionStart_ += BytesPerLine * 2;
-                    if (selectionStart_ > 2 * bytesInData)
+                    selectionStart_ += BytesPerLine * CHARACTERS_PER_BYTE;
+                    if (selectionStart_ > CHARACTERS_PER_BYTE * bytesInData)
                     {
-                        selectionStart_ = 2 * bytesInData;
+                        selectionStart_ = CHARACTERS_PER_BYTE * bytesInData;
                     }
-                    if (selectionStart_ >= firstLine_ * (2 * BytesPerLine) + this.Height / lineHeight_ * (2 * BytesPerLine))
+                    if (selectionStart_ >= firstLine_ * (CHARACTERS_PER_BYTE * BytesPerLine) + this.Height / lineHeight_ * (CHARACTERS_PER_BYTE * BytesPerLine))
                     {
                         verticalScrollBar.Value += 1;
                     }
@@ -960,10 +960,10 @@ namespace PelreZo
             {
                 if (e.Shift)
                 {
-                    selectionLength_ += verticalScrollBar.LargeChange * BytesPerLine * 2;
-                    if (selectionStart_ + selectionLength_ > 2 * bytesInData)
+                    selectionLength_ += verticalScrollBar.LargeChange * BytesPerLine * CHARACTERS_PER_BYTE;
+                    if (selectionStart_ + selectionLength_ > CHARACTERS_PER_BYTE * bytesInData)
                     {
-                        selectionLength_ = 2 * bytesInData - selectionStart_;
+                        selectionLength_ = CHARACTERS_PER_BYTE * bytesInData - selectionStart_;
                     }
 
                     // This keeps Value at or below Maximum - LargeChange + 1, which is the largest
@@ -979,10 +979,10 @@ namespace PelreZo
                 }
                 else
                 {
-                    selectionStart_ += verticalScrollBar.LargeChange * BytesPerLine * 2;
-                    if (selectionStart_ > 2 * bytesInData)
+                    selectionStart_ += verticalScrollBar.LargeChange * BytesPerLine * CHARACTERS_PER_BYTE;
+                    if (selectionStart_ > CHARACTERS_PER_BYTE * bytesInData)
                     {
-                        selectionStart_ = 2 * bytesInData;
+                        selectionStart_ = CHARACTERS_PER_BYTE * bytesInData;
                     }
                     if (verticalScrollBar.Value + verticalScrollBar.LargeChange > verticalScrollBar.Maximum - verticalScrollBar.LargeChange)
                     {
@@ -998,11 +998,11 @@ namespace PelreZo
             {
                 if (e.Shift)
                 {
-                    if (selectionStart_ + selectionLength_ - verticalScrollBar.LargeChange * BytesPerLine * 2 < 0)
+                    if (selectionStart_ + selectionLength_ - verticalScrollBar.LargeChange * BytesPerLine * CHARACTERS_PER_BYTE < 0)
                     {
                         // A whole page back passes nibble 0, so the check below clamps the caret
                         // end there.
-                        selectionLength_ -= verticalScrollBar.LargeChange * BytesPerLine * 2;
+                        selectionLength_ -= verticalScrollBar.LargeChange * BytesPerLine * CHARACTERS_PER_BYTE;
                         if (selectionStart_ + selectionLength_ < 0)
                         {
                             selectionLength_ = -selectionStart_;
@@ -1010,18 +1010,18 @@ namespace PelreZo
                     }
                     else
                     {
-                        selectionLength_ -= verticalScrollBar.LargeChange * BytesPerLine * 2;
+                        selectionLength_ -= verticalScrollBar.LargeChange * BytesPerLine * CHARACTERS_PER_BYTE;
                     }
                 }
                 else
                 {
-                    if (selectionStart_ - verticalScrollBar.LargeChange * BytesPerLine * 2 < 0)
+                    if (selectionStart_ - verticalScrollBar.LargeChange * BytesPerLine * CHARACTERS_PER_BYTE < 0)
                     {
                         selectionStart_ = 0;
                     }
                     else
                     {
-                        selectionStart_ -= verticalScrollBar.LargeChange * BytesPerLine * 2;
+                        selectionStart_ -= verticalScrollBar.LargeChange * BytesPerLine * CHARACTERS_PER_BYTE;
                     }
                 }
 
@@ -1069,7 +1069,7 @@ namespace PelreZo
                 0;
             int hexViewStart = addressViewSize;
             int hexViewSize = hexView_.Visible ?
-                2 * BytesPerLine * charSize_ + (BytesPerLine / hexView_.BytesPerColumn - 1) * hexView_.ColumnSpacing + hexView_.PaddingLeft + hexView_.PaddingRight :
+                CHARACTERS_PER_BYTE * BytesPerLine * charSize_ + (BytesPerLine / hexView_.BytesPerColumn - 1) * hexView_.ColumnSpacing + hexView_.PaddingLeft + hexView_.PaddingRight :
                 0;
             int asciiViewStart = hexViewStart + hexViewSize;
 
@@ -1080,7 +1080,7 @@ namespace PelreZo
                 {
                     activeView_ = View.HexView;
 
-                    int columnWidth = charSize_ * 2 * hexView_.BytesPerColumn + hexView_.ColumnSpacing;
+                    int columnWidth = charSize_ * CHARACTERS_PER_BYTE * hexView_.BytesPerColumn + hexView_.ColumnSpacing;
                     int xInHexView = e.X - hexViewStart - hexView_.PaddingLeft;
                     int column = xInHexView / columnWidth;
                     // This is the nibble index within the column. It is clamped to
@@ -1091,16 +1091,16 @@ namespace PelreZo
                     {
                         nibbleOnColumn = 0;
                     }
-                    if (nibbleOnColumn > 2 * hexView_.BytesPerColumn)
+                    if (nibbleOnColumn > CHARACTERS_PER_BYTE * hexView_.BytesPerColumn)
                     {
-                        nibbleOnColumn = 2 * hexView_.BytesPerColumn;
+                        nibbleOnColumn = CHARACTERS_PER_BYTE * hexView_.BytesPerColumn;
                     }
 
-                    int offset = column * 2 * hexView_.BytesPerColumn + nibbleOnColumn;
+                    int offset = column * CHARACTERS_PER_BYTE * hexView_.BytesPerColumn + nibbleOnColumn;
                     // Nibbles before the visible area, plus full rows down to the click, plus the
                     // position on the row. For example, with firstLine_ 2, 16 bytes per line, a
                     // click on row 1 and offset 5, the result is 64 + 32 + 5 = 101.
-                    selectionStart_ = (firstLine_ * BytesPerLine * 2) + (e.Y / lineHeight_ * 2 * BytesPerLine) + offset;
+                    selectionStart_ = (firstLine_ * BytesPerLine * CHARACTERS_PER_BYTE) + (e.Y / lineHeight_ * CHARACTERS_PER_BYTE * BytesPerLine) + offset;
                 }
                 //If Ascii View
                 else if (e.X >= asciiViewStart && asciiView_.Visible)
@@ -1109,7 +1109,7 @@ namespace PelreZo
 
                     // An ASCII click selects the first nibble of the clicked byte, so the result
                     // is always even.
-                    selectionStart_ = (firstLine_ * BytesPerLine * 2) + (e.Y / lineHeight_ * 2 * BytesPerLine) + (2 * ((e.X - asciiViewStart - asciiView_.PaddingLeft) / (charSize_ + 1)));
+                    selectionStart_ = (firstLine_ * BytesPerLine * CHARACTERS_PER_BYTE) + (e.Y / lineHeight_ * CHARACTERS_PER_BYTE * BytesPerLine) + (CHARACTERS_PER_BYTE * ((e.X - asciiViewStart - asciiView_.PaddingLeft) / (charSize_ + 1)));
                 }
                 int size = hexModel_ != null ? hexModel_.Size : 0;
                 if (selectionStart_ < 0)
@@ -1117,9 +1117,9 @@ namespace PelreZo
                     selectionStart_ = 0;
                 }
                 // Clicks below the data clamp to the position just past the last byte.
-                if (selectionStart_ > 2 * size)
+                if (selectionStart_ > CHARACTERS_PER_BYTE * size)
                 {
-                    selectionStart_ = 2 * size;
+                    selectionStart_ = CHARACTERS_PER_BYTE * size;
                 }
 
                 selectionLength_ = 0;
@@ -1143,7 +1143,7 @@ namespace PelreZo
                 0;
             int hexViewStart = addressViewSize;
             int hexViewSize = hexView_.Visible ?
-                2 * BytesPerLine * charSize_ + (BytesPerLine / hexView_.BytesPerColumn - 1) * hexView_.ColumnSpacing + hexView_.PaddingLeft + hexView_.PaddingRight :
+                CHARACTERS_PER_BYTE * BytesPerLine * charSize_ + (BytesPerLine / hexView_.BytesPerColumn - 1) * hexView_.ColumnSpacing + hexView_.PaddingLeft + hexView_.PaddingRight :
                 0;
             int asciiViewStart = hexViewStart + hexViewSize;
             int asciiViewSize = asciiView_.Visible ?
@@ -1178,7 +1178,7 @@ namespace PelreZo
                 {
                     activeView_ = View.HexView;
 
-                    int columnWidth = charSize_ * 2 * hexView_.BytesPerColumn + hexView_.ColumnSpacing;
+                    int columnWidth = charSize_ * CHARACTERS_PER_BYTE * hexView_.BytesPerColumn + hexView_.ColumnSpacing;
                     int xInHexView = mouseX - hexViewStart - hexView_.PaddingLeft;
                     int column = xInHexView / columnWidth;
                     int nibbleOnColumn = (xInHexView - column * columnWidth) / charSize_;
@@ -1186,30 +1186,30 @@ namespace PelreZo
                     {
                         nibbleOnColumn = 0;
                     }
-                    if (nibbleOnColumn > 2 * hexView_.BytesPerColumn)
+                    if (nibbleOnColumn > CHARACTERS_PER_BYTE * hexView_.BytesPerColumn)
                     {
-                        nibbleOnColumn = 2 * hexView_.BytesPerColumn;
+                        nibbleOnColumn = CHARACTERS_PER_BYTE * hexView_.BytesPerColumn;
                     }
 
-                    int offset = column * 2 * hexView_.BytesPerColumn + nibbleOnColumn;
+                    int offset = column * CHARACTERS_PER_BYTE * hexView_.BytesPerColumn + nibbleOnColumn;
 
-                    selectionEnd = firstLine_ * BytesPerLine * 2 + (mouseY / lineHeight_ * 2 * BytesPerLine) + offset;
+                    selectionEnd = firstLine_ * BytesPerLine * CHARACTERS_PER_BYTE + (mouseY / lineHeight_ * CHARACTERS_PER_BYTE * BytesPerLine) + offset;
                 }
                 //If AsciiView
                 else if (mouseX >= asciiViewStart && asciiView_.Visible)
                 {
                     activeView_ = View.AsciiView;
 
-                    selectionEnd = firstLine_ * BytesPerLine * 2 + (mouseY / lineHeight_ * 2 * BytesPerLine) + (2 * ((mouseX - asciiViewStart - asciiView_.PaddingLeft) / (charSize_ + 1)));
+                    selectionEnd = firstLine_ * BytesPerLine * CHARACTERS_PER_BYTE + (mouseY / lineHeight_ * CHARACTERS_PER_BYTE * BytesPerLine) + (CHARACTERS_PER_BYTE * ((mouseX - asciiViewStart - asciiView_.PaddingLeft) / (charSize_ + 1)));
                 }
                 int size = hexModel_ != null ? hexModel_.Size : 0;
                 if (selectionEnd < 0)
                 {
                     selectionEnd = 0;
                 }
-                if (selectionEnd > 2 * size)
+                if (selectionEnd > CHARACTERS_PER_BYTE * size)
                 {
-                    selectionEnd = 2 * size;
+                    selectionEnd = CHARACTERS_PER_BYTE * size;
                 }
 
                 // The length may be negative, which means the selection runs backwards from the
@@ -1221,12 +1221,12 @@ namespace PelreZo
                     selectionLength_ = -selectionStart_;
                 }
 
-                if (selectionStart_ + selectionLength_ >= (firstLine_ * (2 * BytesPerLine) + ((this.Height / lineHeight_) * (2 * BytesPerLine))))
+                if (selectionStart_ + selectionLength_ >= (firstLine_ * (CHARACTERS_PER_BYTE * BytesPerLine) + ((this.Height / lineHeight_) * (CHARACTERS_PER_BYTE * BytesPerLine))))
                 {
                     firstLine_++;
                     verticalScrollBar.Value += 1;
                 }
-                else if (selectionStart_ + selectionLength_ < firstLine_ * (2 * BytesPerLine) && firstLine_ != 0)
+                else if (selectionStart_ + selectionLength_ < firstLine_ * (CHARACTERS_PER_BYTE * BytesPerLine) && firstLine_ != 0)
                 {
                     firstLine_--;
                     verticalScrollBar.Value -= 1;
@@ -1309,7 +1309,7 @@ namespace PelreZo
                 0;
             int hexViewStart = addressViewSize;
             int hexViewSize = hexView_.Visible ?
-                2 * BytesPerLine * charSize_ + (BytesPerLine / hexView_.BytesPerColumn - 1) * hexView_.ColumnSpacing + hexView_.PaddingLeft + hexView_.PaddingRight :
+                CHARACTERS_PER_BYTE * BytesPerLine * charSize_ + (BytesPerLine / hexView_.BytesPerColumn - 1) * hexView_.ColumnSpacing + hexView_.PaddingLeft + hexView_.PaddingRight :
                 0;
             int asciiViewStart = hexViewStart + hexViewSize;
 
@@ -1348,19 +1348,19 @@ namespace PelreZo
             Brush selectionHexBrush = new SolidBrush(hexView_.HighlightColor);
             Brush selectionAsciiBrush = new SolidBrush(asciiView_.HighlightColor);
 
-            if (selectionStart + selectionSize >= 2 * firstLine_ * BytesPerLine || selectionStart + selectionSize <= 2 * firstLine_ * BytesPerLine + 2 * BytesPerLine * this.Height / lineHeight_)
+            if (selectionStart + selectionSize >= CHARACTERS_PER_BYTE * firstLine_ * BytesPerLine || selectionStart + selectionSize <= CHARACTERS_PER_BYTE * firstLine_ * BytesPerLine + CHARACTERS_PER_BYTE * BytesPerLine * this.Height / lineHeight_)
             {
                 // The part of the selection above the visible area is cut off, so painting starts
                 // at the first visible line.
-                if (selectionStart < 2 * firstLine_ * BytesPerLine)
+                if (selectionStart < CHARACTERS_PER_BYTE * firstLine_ * BytesPerLine)
                 {
-                    selectionSize -= 2 * firstLine_ * BytesPerLine - selectionStart;
-                    selectionStart = 2 * firstLine_ * BytesPerLine;
+                    selectionSize -= CHARACTERS_PER_BYTE * firstLine_ * BytesPerLine - selectionStart;
+                    selectionStart = CHARACTERS_PER_BYTE * firstLine_ * BytesPerLine;
                 }
 
-                if (selectionSize > 2 * firstLine_ * BytesPerLine + 2 * BytesPerLine * this.Height / lineHeight_)
+                if (selectionSize > CHARACTERS_PER_BYTE * firstLine_ * BytesPerLine + CHARACTERS_PER_BYTE * BytesPerLine * this.Height / lineHeight_)
                 {
-                    selectionSize = 2 * BytesPerLine * (this.Height / lineHeight_ + 1);
+                    selectionSize = CHARACTERS_PER_BYTE * BytesPerLine * (this.Height / lineHeight_ + 1);
                 }
 
 
@@ -1368,7 +1368,7 @@ namespace PelreZo
                 {
                     // When the selection spans a column boundary, the gap between columns is also
                     // highlighted so the highlight stays continuous.
-                    if (i != 0 && (selectionStart + i) % (2 * BytesPerLine) != 0 && (selectionStart + i) % (2 * BytesPerLine) % (2 * hexView_.BytesPerColumn) == 0 && hexView_.Visible)
+                    if (i != 0 && (selectionStart + i) % (CHARACTERS_PER_BYTE * BytesPerLine) != 0 && (selectionStart + i) % (CHARACTERS_PER_BYTE * BytesPerLine) % (CHARACTERS_PER_BYTE * hexView_.BytesPerColumn) == 0 && hexView_.Visible)
                     {
                         PointF prevPoint = selPosToScreenCoordinates(selectionStart + i - 1, View.HexView, charSize_);
                         e.Graphics.FillRectangle(selectionHexBrush, prevPoint.X + charSize_, prevPoint.Y, hexView_.ColumnSpacing, font_.Height);
@@ -1443,7 +1443,7 @@ namespace PelreZo
                             e.Graphics.DrawString(String.Format(Thread.CurrentThread.CurrentCulture, "{0:x2}", contents[i+j]), font_, fontHexBrush, coordsNumber, StringFormat.GenericTypographic);
                         }
 
-                        coordsNumber.X += charSize_ * 2;
+                        coordsNumber.X += charSize_ * CHARACTERS_PER_BYTE;
                     }
                     //Ascii View
                     if (asciiView_.Visible)
