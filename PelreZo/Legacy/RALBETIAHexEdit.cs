@@ -510,7 +510,7 @@ namespace PelreZo
 			firstLine_ = offset / this.bytesPerLine_;
 			verticalScrollBar.Value = firstLine_;
 			// Positions count nibbles, so the byte offset is doubled.
-			this.selectionStart_ = 2 * offset;
+			this.selectionStart_ = CHARACTERS_PER_BYTE * offset;
 		    this.selectionLength_ = 0;
             if (this.selectionChangedEventHandlers_ != null)
                 this.selectionChangedEventHandlers_(this, new SelectionChangedArgs(this.selectionStart_,
@@ -581,28 +581,28 @@ namespace PelreZo
 		   // Hex column width: two characters per byte, plus a gap between each pair of columns,
 		   // plus padding. Example: 16 bytes, 4 per column and a 10-pixel gap give 3 gaps, so 30
 		   // pixels of spacing.
-		   int hexViewSize = this.hexView_.Visible ? 2 * this.bytesPerLine_ * this.charSize_ + 
+		   int hexViewSize = this.hexView_.Visible ? CHARACTERS_PER_BYTE * this.bytesPerLine_ * this.charSize_ + 
 		                             (this.bytesPerLine_ / this.hexView_.BytesPerColumn - 1) * this.hexView_.ColumnSpacing + this.hexView_.PaddingLeft + 
 		                             this.hexView_.PaddingRight : 0;
 		   int asciiViewStart = hexViewStart + hexViewSize;
 		   
-		   int visibleStart = 2 * this.firstLine_ * this.bytesPerLine_;
+		   int visibleStart = CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_;
 		   // This is the visible row as a pixel offset. Positions above the first visible line
 		   // give a negative result.
-		   int y = (selPos - visibleStart) / (2 * this.bytesPerLine_) * this.lineHeight_;
+		   int y = (selPos - visibleStart) / (CHARACTERS_PER_BYTE * this.bytesPerLine_) * this.lineHeight_;
 		   if(view == View.HEX_VIEW)
 		   {
-				int column = selPos % (2 * this.bytesPerLine_);
+				int column = selPos % (CHARACTERS_PER_BYTE * this.bytesPerLine_);
 		        int x = hexViewStart + this.hexView_.PaddingLeft + column * charSize;
 				// Adds one column gap for each full column to the left of this nibble.
-				x += column / (this.hexView_.BytesPerColumn * 2) * this.hexView_.ColumnSpacing;
+				x += column / (this.hexView_.BytesPerColumn * CHARACTERS_PER_BYTE) * this.hexView_.ColumnSpacing;
 		        
 		        return new PointF(x, y);
 			}
 		   
 		    int asciiX = asciiViewStart + this.asciiView_.PaddingLeft;
 		    // In the ASCII view both nibbles of a byte map to the same character cell.
-		    asciiX += ((selPos / 2) % this.bytesPerLine_) * (charSize + 1);
+		    asciiX += ((selPos / CHARACTERS_PER_BYTE) % this.bytesPerLine_) * (charSize + 1);
 		    
 		    return new PointF(asciiX, y);
 		}
@@ -627,25 +627,25 @@ namespace PelreZo
 				// down to that byte's first nibble, so a caret sitting between the two nibbles
 				// still overwrites the whole byte.
 				int selStart = (this.selectionStart_ + this.selectionLength_) & ~1;
-				if(selStart < dataSize * 2)
+				if(selStart < dataSize * CHARACTERS_PER_BYTE)
 				{
 					// Only the low 8 bits of the typed character are stored, so a character above
 					// 255 keeps just its low byte.
-					this.hexModel_.ChangeData(selStart /2, new byte[]{(byte)e.KeyChar});
-					ValueChangedArgs vcArg = new ValueChangedArgs(selStart / 2, e.KeyChar);
+					this.hexModel_.ChangeData(selStart / CHARACTERS_PER_BYTE, new byte[]{(byte)e.KeyChar});
+					ValueChangedArgs vcArg = new ValueChangedArgs(selStart / CHARACTERS_PER_BYTE, e.KeyChar);
 					if(this.valueChangedEventHandlers_ != null)
 						this.valueChangedEventHandlers_(this, vcArg);
 					// The caret moves one whole byte (two nibbles) forward, which always puts it
 					// on an even nibble, and any selection collapses.
-					this.selectionStart_ = selStart + 2;
+					this.selectionStart_ = selStart + CHARACTERS_PER_BYTE;
 					this.selectionLength_ = 0;
 					
 					// The visible range is firstLine_ lines in plus Height / lineHeight_ whole
 					// lines, each 2 * bytesPerLine_ nibbles wide. Example: firstLine_ 3, 16 bytes
 					// per line and 10 visible lines give 96 + 320 = 416, so a caret past nibble
 					// 416 scrolls one line.
-					if((this.selectionStart_ + this.selectionLength_) > 2 * this.firstLine_ * this.bytesPerLine_ + 
-						this.Height / this.lineHeight_ * (2 * this.bytesPerLine_))
+					if((this.selectionStart_ + this.selectionLength_) > CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_ + 
+						this.Height / this.lineHeight_ * (CHARACTERS_PER_BYTE * this.bytesPerLine_))
 					{
 						this.firstLine_ ++;
 						// The scroll bar value is bumped to keep it level with firstLine_; its
@@ -665,11 +665,11 @@ namespace PelreZo
 				{
 					// Typing stops once the caret reaches the end of the data, since the caret can
 					// sit at nibble 2 * size, one place past the last byte.
-					if(this.selectionStart_ + this.selectionLength_ < dataSize * 2)
+					if(this.selectionStart_ + this.selectionLength_ < dataSize * CHARACTERS_PER_BYTE)
 					{
 						// The current byte is read first so the nibble that is not typed keeps its
 						// old value.
-						byte[] oldByte = hexModel_.GetData((this.selectionStart_ + this.selectionLength_) / 2, 1);
+						byte[] oldByte = hexModel_.GetData((this.selectionStart_ + this.selectionLength_) / CHARACTERS_PER_BYTE, 1);
 						char newNibble;
 						if(char.IsDigit(e.KeyChar))
 							newNibble = (char)(e.KeyChar - '0');
@@ -680,13 +680,13 @@ namespace PelreZo
 						char newValue;
 						// An even caret nibble is the high half of its byte. Example: old byte
 						// 0x3C with 'A' typed gives 0xAC on an even nibble and 0x3A on an odd one.
-						if((this.selectionStart_ + this.selectionLength_) % 2 == 0)
+						if((this.selectionStart_ + this.selectionLength_) % CHARACTERS_PER_BYTE == 0)
 							newValue = (char)((newNibble << 4) | (oldNibble & 0xF));
 						else
 							newValue = (char)((oldNibble & 0xF0) | (newNibble & 0xF));
 						
-					    this.hexModel_.ChangeData((this.selectionStart_ + this.selectionLength_) / 2, new byte[]{ (byte)newValue });
-					    ValueChangedArgs vcArgs = new ValueChangedArgs((this.selectionStart_ + this.selectionLength_) / 2,
+					    this.hexModel_.ChangeData((this.selectionStart_ + this.selectionLength_) / CHARACTERS_PER_BYTE, new byte[]{ (byte)newValue });
+					    ValueChangedArgs vcArgs = new ValueChangedArgs((this.selectionStart_ + this.selectionLength_) / CHARACTERS_PER_BYTE,
 					                                                   newValue);
 					    if(this.valueChangedEventHandlers_ != null)
 					        this.valueChangedEventHandlers_(this, vcArgs);
@@ -695,8 +695,8 @@ namespace PelreZo
 					    this.selectionStart_ = this.selectionStart_ + this.selectionLength_ + 1;
 						this.selectionLength_ = 0;						
 						
-						if((this.selectionStart_ + this.selectionLength_) > 2 * this.firstLine_ * this.bytesPerLine_ + 
-						this.Height / this.lineHeight_ * (2 * this.bytesPerLine_))
+						if((this.selectionStart_ + this.selectionLength_) > CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_ + 
+						this.Height / this.lineHeight_ * (CHARACTERS_PER_BYTE * this.bytesPerLine_))
 						{
 							this.firstLine_ ++;
 							this.verticalScrollBar.Value += 1;
@@ -734,30 +734,30 @@ namespace PelreZo
 					// Shift+Right grows the selection from its moving end. In the ASCII view one
 					// step is a whole byte, so it adds a second nibble while still inside the
 					// data.
-					if(this.selectionStart_ + this.selectionLength_ < dataSize * 2)										
+					if(this.selectionStart_ + this.selectionLength_ < dataSize * CHARACTERS_PER_BYTE)										
 					{
 						this.selectionLength_ ++;
 						if(this.activeView_ == View.ASCII_VIEW &&
-						   this.selectionStart_ + this.selectionLength_ < dataSize * 2)
+						   this.selectionStart_ + this.selectionLength_ < dataSize * CHARACTERS_PER_BYTE)
 							this.selectionLength_ ++;
 					}
 				}
 				else
 				{
-					if(this.selectionStart_ < dataSize * 2)										
+					if(this.selectionStart_ < dataSize * CHARACTERS_PER_BYTE)										
 					{
 						this.selectionStart_ ++;
 					}
 					// In the ASCII view the caret moves by whole bytes, so a second nibble step is
 					// taken.
-					if(this.activeView_ == 	View.ASCII_VIEW && this.selectionStart_ < dataSize * 2)
+					if(this.activeView_ == 	View.ASCII_VIEW && this.selectionStart_ < dataSize * CHARACTERS_PER_BYTE)
 						this.selectionStart_ ++;		
 				}
 				
 				// Once the caret reaches the first nibble below the last visible line, the view
 				// scrolls one line.
-				if(this.selectionStart_ + this.selectionLength_ >= 2 * this.firstLine_ * this.bytesPerLine_ +
-				   this.Height / this.lineHeight_ * (2 * this.bytesPerLine_))					
+				if(this.selectionStart_ + this.selectionLength_ >= CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_ +
+				   this.Height / this.lineHeight_ * (CHARACTERS_PER_BYTE * this.bytesPerLine_))					
 						verticalScrollBar.Value += 1;
 			}// end right
 			else if(e.KeyCode == Keys.Left) // selection start
@@ -780,7 +780,7 @@ namespace PelreZo
 					if(this.activeView_ == View.ASCII_VIEW && this.selectionStart_ + this.selectionLength_ > 0)
 						this.selectionStart_ --;
 				}
-				if(this.selectionStart_ + this.selectionLength_ < 2 * this.firstLine_ * this.bytesPerLine_)
+				if(this.selectionStart_ + this.selectionLength_ < CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_)
 					verticalScrollBar.Value -= 1;
 			}// end left
 			else if(e.KeyCode == Keys.Up)
@@ -789,17 +789,17 @@ namespace PelreZo
 				{
 					// Up (with or without Shift) does nothing when a whole line back would go
 					// before nibble 0, so the caret stays on the first line.
-					if((this.selectionStart_ + this.selectionLength_) - this.bytesPerLine_ * 2 < 0)					
+					if((this.selectionStart_ + this.selectionLength_) - this.bytesPerLine_ * CHARACTERS_PER_BYTE < 0)					
 						return;
-					this.selectionLength_ -= this.bytesPerLine_ * 2;
+					this.selectionLength_ -= this.bytesPerLine_ * CHARACTERS_PER_BYTE;
 				}
 				else
 				{
-					if(this.selectionStart_ - this.bytesPerLine_ * 2 < 0)
+					if(this.selectionStart_ - this.bytesPerLine_ * CHARACTERS_PER_BYTE < 0)
 						return;
-					this.selectionStart_ -= this.bytesPerLine_ * 2;
+					this.selectionStart_ -= this.bytesPerLine_ * CHARACTERS_PER_BYTE;
 				}
-				if(this.selectionStart_ + this.selectionLength_ < 2 * this.firstLine_ * this.bytesPerLine_)
+				if(this.selectionStart_ + this.selectionLength_ < CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_)
 					verticalScrollBar.Value -= 1;
 			}//end up
 			else if(e.KeyCode == Keys.Down)
@@ -808,24 +808,24 @@ namespace PelreZo
 				{
 					// Shift+Down is clamped so the selection end never goes past nibble 2 *
 					// dataSize, the place after the last byte.
-					this.selectionLength_ += bytesPerLine_ * 2;
-					if(this.selectionStart_ + this.selectionLength_ > 2 * dataSize)
+					this.selectionLength_ += bytesPerLine_ * CHARACTERS_PER_BYTE;
+					if(this.selectionStart_ + this.selectionLength_ > CHARACTERS_PER_BYTE * dataSize)
 					{
-						this.selectionLength_ = 2 * dataSize - this.selectionStart_;														
+						this.selectionLength_ = CHARACTERS_PER_BYTE * dataSize - this.selectionStart_;														
 					}					
-					if(this.selectionStart_ + this.selectionLength_ > this.firstLine_ * (2 * this.bytesPerLine_) + 
-					   this.Height / this.lineHeight_ * (2 * this.bytesPerLine_))
+					if(this.selectionStart_ + this.selectionLength_ > this.firstLine_ * (CHARACTERS_PER_BYTE * this.bytesPerLine_) + 
+					   this.Height / this.lineHeight_ * (CHARACTERS_PER_BYTE * this.bytesPerLine_))
 							verticalScrollBar.Value += 1;
 				}
 				else
 				{
-					this.selectionStart_ += this.bytesPerLine_ * 2;
-					if(this.selectionStart_ > 2 * dataSize)
+					this.selectionStart_ += this.bytesPerLine_ * CHARACTERS_PER_BYTE;
+					if(this.selectionStart_ > CHARACTERS_PER_BYTE * dataSize)
 					{
-						this.selectionStart_ = 2 * dataSize;						
+						this.selectionStart_ = CHARACTERS_PER_BYTE * dataSize;						
 					}
-					if(this.selectionStart_ >= this.firstLine_ * (2 * this.bytesPerLine_) + 
-					   this.Height / this.lineHeight_ * (2 * this.bytesPerLine_))					
+					if(this.selectionStart_ >= this.firstLine_ * (CHARACTERS_PER_BYTE * this.bytesPerLine_) + 
+					   this.Height / this.lineHeight_ * (CHARACTERS_PER_BYTE * this.bytesPerLine_))					
 						verticalScrollBar.Value += 1;
 				}
 			}//end down
@@ -835,9 +835,9 @@ namespace PelreZo
 				{
 					// A page is LargeChange lines, which is the number of whole lines that fit in
 					// the control's height.
-					this.selectionLength_ += this.verticalScrollBar.LargeChange * this.bytesPerLine_ * 2; 
-					if(this.selectionStart_ + this.selectionLength_ > 2 * dataSize)										
-						this.selectionLength_ = 2 * dataSize - this.selectionStart_;											
+					this.selectionLength_ += this.verticalScrollBar.LargeChange * this.bytesPerLine_ * CHARACTERS_PER_BYTE; 
+					if(this.selectionStart_ + this.selectionLength_ > CHARACTERS_PER_BYTE * dataSize)										
+						this.selectionLength_ = CHARACTERS_PER_BYTE * dataSize - this.selectionStart_;											
 					// Near the end, the scroll value is set to Maximum - LargeChange + 1, the
 					// highest value the user can reach with the scroll bar.
 					if(verticalScrollBar.Value + verticalScrollBar.LargeChange > verticalScrollBar.Maximum - verticalScrollBar.LargeChange)
@@ -846,10 +846,10 @@ namespace PelreZo
 				}
 				else
 				{
-					this.selectionStart_ += verticalScrollBar.LargeChange * bytesPerLine_ * 2;
-					if( this.selectionStart_ > 2 * dataSize)
+					this.selectionStart_ += verticalScrollBar.LargeChange * bytesPerLine_ * CHARACTERS_PER_BYTE;
+					if( this.selectionStart_ > CHARACTERS_PER_BYTE * dataSize)
 					{
-						this.selectionStart_ = 2*dataSize;						
+						this.selectionStart_ = CHARACTERS_PER_BYTE * dataSize;						
 					}
 					if(verticalScrollBar.Value + verticalScrollBar.LargeChange > verticalScrollBar.Maximum - verticalScrollBar.LargeChange)
 						verticalScrollBar.Value = verticalScrollBar.Maximum - verticalScrollBar.LargeChange + 1;
@@ -862,21 +862,21 @@ namespace PelreZo
 				{
 					// When a page up would go before nibble 0, the selection end is clamped to
 					// nibble 0.
-					if(this.selectionStart_ + this.selectionLength_ - verticalScrollBar.LargeChange * bytesPerLine_ * 2< 0)
+					if(this.selectionStart_ + this.selectionLength_ - verticalScrollBar.LargeChange * bytesPerLine_ * CHARACTERS_PER_BYTE< 0)
 					{
-						this.selectionLength_ -= this.verticalScrollBar.LargeChange * this.bytesPerLine_ * 2;
+						this.selectionLength_ -= this.verticalScrollBar.LargeChange * this.bytesPerLine_ * CHARACTERS_PER_BYTE;
 						if(this.selectionStart_ + this.selectionLength_ < 0)
 							this.selectionLength_ = -this.selectionStart_;
 					}
 					else 
-						this.selectionLength_ -= this.verticalScrollBar.LargeChange * this.bytesPerLine_ * 2; 											
+						this.selectionLength_ -= this.verticalScrollBar.LargeChange * this.bytesPerLine_ * CHARACTERS_PER_BYTE; 											
 				}
 				else
 				{
-					if(this.selectionStart_ - this.verticalScrollBar.LargeChange * this.bytesPerLine_ * 2< 0)
+					if(this.selectionStart_ - this.verticalScrollBar.LargeChange * this.bytesPerLine_ * CHARACTERS_PER_BYTE< 0)
 						this.selectionStart_ = 0;
 					else
-						this.selectionStart_ -= this.verticalScrollBar.LargeChange * this.bytesPerLine_ * 2;
+						this.selectionStart_ -= this.verticalScrollBar.LargeChange * this.bytesPerLine_ * CHARACTERS_PER_BYTE;
 				}
 				if(verticalScrollBar.Value - verticalScrollBar.LargeChange < 0)
 					verticalScrollBar.Value = 0;
@@ -913,7 +913,7 @@ namespace PelreZo
 									 this.addressView_.AddressBytes * this.charSize_ + this.addressView_.PaddingLeft + this.addressView_.PaddingRight : 0;
 			int hexViewStart = addressViewSize;
 			
-			int hexViewSize = this.hexView_.Visible ? 2 * this.bytesPerLine_ * this.charSize_ + 
+			int hexViewSize = this.hexView_.Visible ? CHARACTERS_PER_BYTE * this.bytesPerLine_ * this.charSize_ + 
 		                             (this.bytesPerLine_ / this.hexView_.BytesPerColumn - 1) * this.hexView_.ColumnSpacing + this.hexView_.PaddingLeft + 
 		                             this.hexView_.PaddingRight : 0;
 		    int asciiViewStart = hexViewStart + hexViewSize;
@@ -923,7 +923,7 @@ namespace PelreZo
 				if(e.X >= hexViewStart && e.X <= asciiViewStart && this.hexView_.Visible)
 				{
 					this.activeView_ = View.HEX_VIEW;
-					int columnWidth = charSize_ * 2 * this.hexView_.BytesPerColumn + this.hexView_.ColumnSpacing;
+					int columnWidth = charSize_ * CHARACTERS_PER_BYTE * this.hexView_.BytesPerColumn + this.hexView_.ColumnSpacing;
 					int xInHexView = e.X - hexViewStart - this.hexView_.PaddingLeft;
 					int column = xInHexView / columnWidth;
 					int nibble = (xInHexView - column * columnWidth) / charSize_;
@@ -931,12 +931,12 @@ namespace PelreZo
 					// the nearest valid nibble of that column.
 					if(nibble < 0)
 						nibble = 0;
-					if(nibble > 2 * this.hexView_.BytesPerColumn)
-						nibble = 2 * this.hexView_.BytesPerColumn;
-					int offset = column * 2 * this.hexView_.BytesPerColumn + nibble;
+					if(nibble > CHARACTERS_PER_BYTE * this.hexView_.BytesPerColumn)
+						nibble = CHARACTERS_PER_BYTE * this.hexView_.BytesPerColumn;
+					int offset = column * CHARACTERS_PER_BYTE * this.hexView_.BytesPerColumn + nibble;
 					// Selection positions count nibbles from the start of the data: the lines
 					// scrolled past, then the clicked row, then the nibble within the row.
-					selectionStart_ = 2 * this.firstLine_ * this.bytesPerLine_ + e.Y / this.lineHeight_ * 2 * this.bytesPerLine_ +
+					selectionStart_ = CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_ + e.Y / this.lineHeight_ * CHARACTERS_PER_BYTE * this.bytesPerLine_ +
 					                  offset;
 				}
 				else if(e.X >= asciiViewStart && this.asciiView_.Visible)
@@ -944,8 +944,8 @@ namespace PelreZo
 					this.activeView_ = View.ASCII_VIEW;
 					// Each ASCII cell is charSize_ + 1 pixels wide and stands for a byte, so the
 					// result is doubled to get the byte's first nibble.
-					selectionStart_ = 2 * this.firstLine_ * this.bytesPerLine_ + e.Y / this.lineHeight_ * 2 * this.bytesPerLine_ + 
-					                  2 * ((e.X - asciiViewStart - asciiView_.PaddingLeft) / (this.charSize_ + 1));
+					selectionStart_ = CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_ + e.Y / this.lineHeight_ * CHARACTERS_PER_BYTE * this.bytesPerLine_ + 
+					                  CHARACTERS_PER_BYTE * ((e.X - asciiViewStart - asciiView_.PaddingLeft) / (this.charSize_ + 1));
 				}
 				int dataSize = hexModel_ != null ? this.hexModel_.GetSize() : 0;
 					
@@ -953,8 +953,8 @@ namespace PelreZo
 				    this.selectionStart_ = 0;
 			    // A click below the data puts the caret at nibble 2 * dataSize, just past the last
 			    // byte.
-			    if(this.selectionStart_ > 2 * dataSize)
-				    this.selectionStart_ = 2 * dataSize;
+			    if(this.selectionStart_ > CHARACTERS_PER_BYTE * dataSize)
+				    this.selectionStart_ = CHARACTERS_PER_BYTE * dataSize;
 			    this.selectionLength_ = 0;
 			    
 	            if(this.selectionChangedEventHandlers_ != null)
@@ -974,7 +974,7 @@ namespace PelreZo
 			int addressViewSize = addressView_.Visible ? 
 									 addressView_.AddressBytes * this.charSize_ + addressView_.PaddingLeft + addressView_.PaddingRight : 0;
 			int hexViewStart = addressViewSize;
-			int hexViewSize = hexView_.Visible ? 2 * this.bytesPerLine_ * this.charSize_ + 
+			int hexViewSize = hexView_.Visible ? CHARACTERS_PER_BYTE * this.bytesPerLine_ * this.charSize_ + 
 		                             (this.bytesPerLine_ / this.hexView_.BytesPerColumn - 1) * this.hexView_.ColumnSpacing + this.hexView_.PaddingLeft + 
 		                             this.hexView_.PaddingRight : 0;
 		    int asciiViewStart = hexViewStart + hexViewSize;
@@ -1001,30 +1001,30 @@ namespace PelreZo
 				   adjustedX <= asciiViewStart && this.hexView_.Visible)
 				{
 					this.activeView_ = View.HEX_VIEW;
-					int columnWidth = charSize_ * 2 * this.hexView_.BytesPerColumn + this.hexView_.ColumnSpacing;
+					int columnWidth = charSize_ * CHARACTERS_PER_BYTE * this.hexView_.BytesPerColumn + this.hexView_.ColumnSpacing;
 					int xInHexView = adjustedX - hexViewStart - this.hexView_.PaddingLeft;
 					int column = xInHexView / columnWidth;
 					int nibble = (xInHexView - column * columnWidth) / charSize_;
 					if(nibble < 0)
 						nibble = 0;
-					if(nibble > 2 * this.hexView_.BytesPerColumn)
-						nibble = 2 * this.hexView_.BytesPerColumn;
-					int offset = column * 2 * this.hexView_.BytesPerColumn + nibble;
-					selEnd = 2 * this.firstLine_ * this.bytesPerLine_ + adjustedY / this.lineHeight_ * 2 * this.bytesPerLine_ +
+					if(nibble > CHARACTERS_PER_BYTE * this.hexView_.BytesPerColumn)
+						nibble = CHARACTERS_PER_BYTE * this.hexView_.BytesPerColumn;
+					int offset = column * CHARACTERS_PER_BYTE * this.hexView_.BytesPerColumn + nibble;
+					selEnd = CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_ + adjustedY / this.lineHeight_ * CHARACTERS_PER_BYTE * this.bytesPerLine_ +
 					                  offset;
 		        }
 				else if(adjustedX >= asciiViewStart &&  this.asciiView_.Visible)
 				{
 					this.activeView_ = View.ASCII_VIEW;
-					selEnd = 2 * this.firstLine_ * this.bytesPerLine_ + adjustedY / this.lineHeight_ * 2 * this.bytesPerLine_ + 
-					         2 * ((adjustedX - asciiViewStart - asciiView_.PaddingLeft) / (this.charSize_ + 1));
+					selEnd = CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_ + adjustedY / this.lineHeight_ * CHARACTERS_PER_BYTE * this.bytesPerLine_ + 
+					         CHARACTERS_PER_BYTE * ((adjustedX - asciiViewStart - asciiView_.PaddingLeft) / (this.charSize_ + 1));
 				}
 				int dataSize = hexModel_ != null ? this.hexModel_.GetSize() : 0;
 				
 				if(selEnd < 0)   // Selection boundary check
 				    selEnd = 0;
-			    if(selEnd > 2 * dataSize)
-				    selEnd = 2 * dataSize;			    
+			    if(selEnd > CHARACTERS_PER_BYTE * dataSize)
+				    selEnd = CHARACTERS_PER_BYTE * dataSize;			    
 			    // The selection length may go negative when dragging back before the anchor.
 			    // OnPaint turns it into a start and a length for drawing.
 			    this.selectionLength_ = selEnd - this.selectionStart_;
@@ -1033,14 +1033,14 @@ namespace PelreZo
 			    	this.selectionLength_ = -this.selectionStart_;
 			    // While dragging, the view follows the moving end one line at a time in either
 			    // direction.
-			    if(this.selectionStart_ + this.selectionLength_ >= 2 * this.firstLine_ * this.bytesPerLine_ + 
-			       2 * (this.Height / this.lineHeight_)  * this.bytesPerLine_)
+			    if(this.selectionStart_ + this.selectionLength_ >= CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_ + 
+			       CHARACTERS_PER_BYTE * (this.Height / this.lineHeight_)  * this.bytesPerLine_)
 			    {
 			    	this.firstLine_ ++;
 			    	verticalScrollBar.Value += 1;
 			    }
 			    else
-			    	if(this.selectionStart_ + this.selectionLength_ < 2 * this.firstLine_ * this.bytesPerLine_ &&
+			    	if(this.selectionStart_ + this.selectionLength_ < CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_ &&
 			    	   this.firstLine_ != 0)
 				    {
 						this.firstLine_ --;
@@ -1130,7 +1130,7 @@ namespace PelreZo
             int addressViewStart = 0;
             int hexViewStart = this.addressView_.Visible ? 
 									this.addressView_.AddressBytes * this.charSize_ + this.addressView_.PaddingLeft + this.addressView_.PaddingRight : 0;
-			int hexViewSize = this.hexView_.Visible ? 2 * this.bytesPerLine_ * this.charSize_ + 
+			int hexViewSize = this.hexView_.Visible ? CHARACTERS_PER_BYTE * this.bytesPerLine_ * this.charSize_ + 
 		                              (this.bytesPerLine_ / this.hexView_.BytesPerColumn - 1) * this.hexView_.ColumnSpacing + this.hexView_.PaddingLeft + 
 		                               this.hexView_.PaddingRight : 0;
 		    int asciiViewStart = hexViewStart + hexViewSize;
@@ -1161,24 +1161,24 @@ namespace PelreZo
 			int selStart = this.selectionLength_ < 0 ? this.selectionStart_ + this.selectionLength_ : this.selectionStart_;
 			Brush hexBrush = new SolidBrush(this.hexView_.HighlightColor);
 			Brush asciiBrush = new SolidBrush(this.asciiView_.HighlightColor);
-			if(selStart + selLength >= 2 * this.firstLine_ * this.bytesPerLine_  ||
-			   selStart + selLength <= 2 * this.firstLine_ * this.bytesPerLine_ + 2 * this.bytesPerLine_ *
+			if(selStart + selLength >= CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_  ||
+			   selStart + selLength <= CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_ + CHARACTERS_PER_BYTE * this.bytesPerLine_ *
 			   this.Height / this.lineHeight_)
 			{
 			    // This cuts off the part of the selection that lies above the first visible line.
-			    if(selStart < 2 * this.firstLine_ * this.bytesPerLine_)
+			    if(selStart < CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_)
 			    {
-				    selLength -= 2 * this.firstLine_ * this.bytesPerLine_ - selStart;
-				    selStart = 2 * this.firstLine_ * this.bytesPerLine_;
+				    selLength -= CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_ - selStart;
+				    selStart = CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_;
 			    }
-			    if(selLength > 2 * this.firstLine_ * this.bytesPerLine_ + 2 * this.bytesPerLine_ * this.Height / this.lineHeight_)
-			    	selLength = 2 * this.bytesPerLine_ * ((this.Height / this.lineHeight_) + 1);
+			    if(selLength > CHARACTERS_PER_BYTE * this.firstLine_ * this.bytesPerLine_ + CHARACTERS_PER_BYTE * this.bytesPerLine_ * this.Height / this.lineHeight_)
+			    	selLength = CHARACTERS_PER_BYTE * this.bytesPerLine_ * ((this.Height / this.lineHeight_) + 1);
 			    for(int i = 0; i < selLength; i ++)
 			    {
 				    // Between two hex columns the gap is also filled, so a selection that crosses
 				    // a column looks continuous. The check is skipped at the start of a line.
-				    if(i != 0 && (selStart + i) % (2 * this.bytesPerLine_) != 0 && (selStart + i) % (2 * this.bytesPerLine_) %
-				       (2 * this.hexView_.BytesPerColumn) == 0 && this.hexView_.Visible)
+				    if(i != 0 && (selStart + i) % (CHARACTERS_PER_BYTE * this.bytesPerLine_) != 0 && (selStart + i) % (CHARACTERS_PER_BYTE * this.bytesPerLine_) %
+				       (CHARACTERS_PER_BYTE * this.hexView_.BytesPerColumn) == 0 && this.hexView_.Visible)
 				    {
 				    	PointF prevPoint = selPosToScreenCoordinates(selStart + i - 1, View.HEX_VIEW, this.charSize_);
 				    	args.Graphics.FillRectangle(hexBrush, prevPoint.X + this.charSize_, prevPoint.Y,
@@ -1237,7 +1237,7 @@ namespace PelreZo
 					    else
 						    args.Graphics.DrawString(string.Format("{0:x2}", data[i + j]), font_, diffColorBrush,
 						                             startHexPoint, StringFormat.GenericTypographic);
-					    startHexPoint.X += this.charSize_ * 2;
+					    startHexPoint.X += this.charSize_ * CHARACTERS_PER_BYTE;
 				    }
 				    
 				    if(this.asciiView_.Visible)
