@@ -202,7 +202,6 @@ namespace PelreZo
 			HexChunk hcTemp = hexChunks_.Values[id];
 			byte[] originalData = hcTemp.Data;
 			byte[] tempData = hcTemp.Data;
-			int tempOffset = hcTemp.Offset;
 			int off = 0;
 			int insertSize = data.Length;
 			// When the insert falls inside a chunk, that chunk keeps only its head, and its tail
@@ -214,7 +213,7 @@ namespace PelreZo
 				insertSize += originalData.Length - tempData.Length;
 				Array.Copy(originalData, 0, tempData, 0, tempData.Length);
 				hexChunks_.RemoveAt(id);
-				InsertInChunks(tempOffset, tempData);
+				InsertInChunks(hcTemp.Offset, tempData);
 				// Later chunks move first so the keys for the new data and tail are free when they
 				// are added.
 				MoveChunks(id + 1, data.Length);
@@ -328,8 +327,8 @@ namespace PelreZo
 		/// </summary>
 		public int Replace(byte[] findData, byte[] repData, int fromOffset)
 		{
-			int	id = fromOffset;
-			if ((id = Find(findData, id)) != -1)
+			int id = Find(findData, fromOffset);
+			if (id != -1)
 			{
 				if (repData.Length == findData.Length)
 					ChangeData(id, repData);
