@@ -11,8 +11,8 @@ namespace PelreZo
 	/// </summary>
 	public class DefaultHexModel:Component,HexModel
 	{
-		private SortedList hexChunks = new SortedList();
-		ArrayList observers = new ArrayList();
+		private SortedList hexChunks_ = new SortedList();
+		ArrayList observers_ = new ArrayList();
 
 		public DefaultHexModel()
 		{			
@@ -43,12 +43,12 @@ namespace PelreZo
 
 		public void AddObserver(RALBETIAHexEdit hexControl)
 		{
-			observers.Add(hexControl);
+			observers_.Add(hexControl);
 		}
 
 		public void RemoveObserver(RALBETIAHexEdit hexControl)
 		{
-			observers.Remove(hexControl);
+			observers_.Remove(hexControl);
 		}
 
 		/// <summary>
@@ -57,14 +57,14 @@ namespace PelreZo
 		/// </summary>
 		private void notifyObservers(bool invalidateSelection)
 		{
-			foreach (RALBETIAHexEdit control in observers)
+			foreach (RALBETIAHexEdit control in observers_)
 				control.DataChanged(new DataChangedArguments(invalidateSelection));
 		}
 
 		public void Clear()
 		{
 			// Observers are not notified here, and the list of observers is kept.
-			hexChunks = new SortedList();
+			hexChunks_ = new SortedList();
 		}
 
 		/// <summary>
@@ -73,17 +73,17 @@ namespace PelreZo
 		/// </summary>
 		private int GetNextChunk(int offset)
 		{
-			for (int i=0;i<hexChunks.Count;i++)
+			for (int i=0;i<hexChunks_.Count;i++)
 			{
-				int key = (int)hexChunks.GetKey(i);
-				HexChunk chunk = (HexChunk)hexChunks.GetByIndex(i);
+				int key = (int)hexChunks_.GetKey(i);
+				HexChunk chunk = (HexChunk)hexChunks_.GetByIndex(i);
 				if (offset >= key &&
 					offset < key + chunk.Length)
 				{
 					return i;
 				}
 			}
-			return hexChunks.Count;
+			return hexChunks_.Count;
 		}
 
 		/// <summary>
@@ -101,12 +101,12 @@ namespace PelreZo
 			// duplicate key.
 			if (offset > 0)
 			{
-				for (int i=hexChunks.Count-1; i>=id; i--)
+				for (int i=hexChunks_.Count-1; i>=id; i--)
 				{
-					HexChunk chunk = (HexChunk)hexChunks.GetByIndex(i);
+					HexChunk chunk = (HexChunk)hexChunks_.GetByIndex(i);
 					byte[] chunkData = chunk.Data;
 					int chunkOffset = chunk.Offset;
-					hexChunks.RemoveAt(i);
+					hexChunks_.RemoveAt(i);
 					// Re-adding the chunk re-splits its data into blocks of at most 1000 bytes
 					// under the new key.
 					InsertInChunks(chunkOffset+offset,chunkData);
@@ -114,12 +114,12 @@ namespace PelreZo
 			}
 			else
 			{
-				for (int i=id; i<hexChunks.Count; i++)
+				for (int i=id; i<hexChunks_.Count; i++)
 				{
-					HexChunk chunk = (HexChunk)hexChunks.GetByIndex(i);
+					HexChunk chunk = (HexChunk)hexChunks_.GetByIndex(i);
 					byte[] chunkData = chunk.Data;
 					int chunkOffset = chunk.Offset;
-					hexChunks.RemoveAt(i);
+					hexChunks_.RemoveAt(i);
 					InsertInChunks(chunkOffset+offset, chunkData);
 				}
 			}
@@ -140,21 +140,21 @@ namespace PelreZo
 				Array.Copy(data,i,chunkData,0,chunkLength);
 				// Throws if a chunk already starts at offset+i, so callers must first remove or
 				// move the chunks at those keys.
-				hexChunks.Add(offset+i, new HexChunk(offset+i,chunkData));
+				hexChunks_.Add(offset+i, new HexChunk(offset+i,chunkData));
 			}
 		}
 
 		/// <summary>
 		/// Method giving the current size of the displayed data.
-		/// i.e. the sum of the sizes of all HexChunks in hexChunks.
+		/// i.e. the sum of the sizes of all HexChunks in hexChunks_.
 		/// </summary>
 		/// <returns>return the current size</returns>
 		public int GetSize()
 		{
 			int size=0;
-			for (int i=0; i<hexChunks.Count; i++)
+			for (int i=0; i<hexChunks_.Count; i++)
 			{
-				HexChunk chunk = (HexChunk)hexChunks.GetByIndex(i);
+				HexChunk chunk = (HexChunk)hexChunks_.GetByIndex(i);
 				size += chunk.Data.Length;
 			}
 			return size;
@@ -172,9 +172,9 @@ namespace PelreZo
 			// dropped, and the observers are still notified.
 			int newLength = newdata.Length;
 			int startChunk = GetNextChunk(minOffset);
-			for (int i=0,id=startChunk;id<hexChunks.Count && i<newLength;id++)
+			for (int i=0,id=startChunk;id<hexChunks_.Count && i<newLength;id++)
 			{
-				HexChunk chunk = (HexChunk)hexChunks.GetByIndex(id);
+				HexChunk chunk = (HexChunk)hexChunks_.GetByIndex(id);
 				// Only the first chunk starts inside itself. After that, i has moved forward by
 				// exactly the bytes that chunk had left, so later chunks start at 0.
 				int offset = minOffset - chunk.Offset + i;
@@ -208,9 +208,9 @@ namespace PelreZo
 			byte[] data = new byte[len];
 			int i = 0;
 			//searching all chunks containing data, to copy it
-			for (int id=startChunk; id<hexChunks.Count && i<len;id++)
+			for (int id=startChunk; id<hexChunks_.Count && i<len;id++)
 			{
-				HexChunk chunk = (HexChunk)hexChunks.GetByIndex(id);
+				HexChunk chunk = (HexChunk)hexChunks_.GetByIndex(id);
 				int offset = minOffset - chunk.Offset + i;
 				// the length to be copied
 				int newLength = (len-i > chunk.Data.Length-offset) ?
@@ -242,9 +242,9 @@ namespace PelreZo
 			// get the chunk where new bytes will be copied in
 			int chunkId = GetNextChunk(offset);
 			// Offset is at or past the end, so the data is appended with no chunks to move.
-			if (chunkId == hexChunks.Count)
+			if (chunkId == hexChunks_.Count)
 			{
-				// if at the end of hexChunks
+				// if at the end of hexChunks_
 				// insert the new data, this will behave as the ChangeData
 				// method
 				InsertInChunks(offset,data);
@@ -255,7 +255,7 @@ namespace PelreZo
 				// if not at the the end, we will have to split a chunk
 				// this is necessary, as there will be data behind data
 				// and data will  not overwrite the next chunk
-				HexChunk insertCandidate = (HexChunk)hexChunks.GetByIndex(chunkId);
+				HexChunk insertCandidate = (HexChunk)hexChunks_.GetByIndex(chunkId);
 				byte[] insertData = insertCandidate.Data;
 				byte[] firstChunk = insertCandidate.Data;
 				int firstOffset = insertCandidate.Offset;
@@ -278,7 +278,7 @@ namespace PelreZo
 					// copy relevant data from insertData to firstChunk
 					Array.Copy(insertData,0,firstChunk,0,firstChunk.Length);
 					// remove chunk from chunk list
-					hexChunks.RemoveAt(chunkId);
+					hexChunks_.RemoveAt(chunkId);
 					// insert firstChunk instead of the removed one
 					InsertInChunks(firstOffset,firstChunk);
 					// move the chunks behind backward
@@ -315,15 +315,15 @@ namespace PelreZo
 			//Get chunk at the position where data have to be deleted
 			int chunkId = GetNextChunk(offset);
 			// if this is at the end, nothing has to be deleted, return
-			if (chunkId == hexChunks.Count)
+			if (chunkId == hexChunks_.Count)
 				return;
 			// number of bytes not deleted
 			int notDeleted = length;
 			// starting at the end to be able to move following chunks
 			// without destroyed the indexing-order in the sorted list
-			for (int i=hexChunks.Count-1; i>=chunkId; i--)
+			for (int i=hexChunks_.Count-1; i>=chunkId; i--)
 			{
-				HexChunk chunk = (HexChunk)hexChunks.GetByIndex(i);
+				HexChunk chunk = (HexChunk)hexChunks_.GetByIndex(i);
 				// check whether this chunk containing position to be deleted
 				// or the next bytes
 				if (chunk.Offset >= offset &&
@@ -348,7 +348,7 @@ namespace PelreZo
 					// copy all bytes in the end of the chunk
 					Array.Copy(chunk.Data,chunk.Data.Length-cut,newData,skip,cut);
 					// remove chunk from the chunk-list
-					hexChunks.RemoveAt(i);
+					hexChunks_.RemoveAt(i);
 					// if chunk has left after removing deleted parts
 					if (newData.Length != 0)
 					{
@@ -383,9 +383,9 @@ namespace PelreZo
 			if (findData.Length == 0)
 				return -1;
 			int id = GetNextChunk(fromOffset);
-			for (int i=id; i<hexChunks.Count; i++)
+			for (int i=id; i<hexChunks_.Count; i++)
 			{
-				HexChunk chunk = (HexChunk)hexChunks.GetByIndex(i);
+				HexChunk chunk = (HexChunk)hexChunks_.GetByIndex(i);
 				byte[] chunkData = chunk.Data;
 				//iterate over all bytes of this chunk
 				for (int j=0;j<chunkData.Length;j++)
@@ -427,10 +427,9 @@ namespace PelreZo
 		/// <returns></returns>
 		public int Replace(byte[] findData, byte[] repData, int fromOffset)
 		{
-			// calculate  start-position of the diff-position
-			int currentOffset = fromOffset;
 			// search the demanded data-chunk
-			if ((currentOffset = Find(findData,currentOffset)) != -1)
+			int currentOffset = Find(findData,fromOffset);
+			if (currentOffset != -1)
 			{
 				// if data-chunk had been found, replace it; a replacement
 				// of another length moves the bytes behind it
