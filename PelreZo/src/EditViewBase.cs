@@ -6,7 +6,7 @@ using System.ComponentModel;
 namespace PelreZo
 {
 	/// <summary>
-	/// Base class for HexView and TextView, which are both allowed
+	/// Base class for HexView and AsciiView, which are both allowed
 	/// to edit.
 	/// </summary>
 	[TypeConverter(typeof(ExpandableObjectConverter))]

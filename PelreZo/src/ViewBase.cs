@@ -6,7 +6,7 @@ using System.ComponentModel;
 namespace PelreZo
 {
 	/// <summary>
-	/// Base class for the properties shared by HexView and TextView
+	/// Base class for the properties shared by HexView and AsciiView
 	/// </summary>
 	[TypeConverter(typeof(ExpandableObjectConverter))]
 	public abstract class ViewBase
