@@ -32,12 +32,12 @@ namespace PelreZo
 			for(int i = 0; i < hexChunks_.Count; i++)
 			{
 				int chunkOffset = hexChunks_.Keys[i];
-				HexChunk hcTemp = hexChunks_.Values[i];
-				if ((offset >= chunkOffset) && (offset < chunkOffset + hcTemp.Length))
+				HexChunk chunk = hexChunks_.Values[i];
+				if ((offset >= chunkOffset) && (offset < chunkOffset + chunk.Length))
 				{
 					return i;
 				}
-				currentLength += hcTemp.Length;
+				currentLength += chunk.Length;
 			}
 			// Offsets past the end are rejected, but offset == total size is allowed.
 			if (offset > currentLength)
@@ -56,11 +56,11 @@ namespace PelreZo
 				// Only the last piece is short; when the length is a multiple of 1000 the check
 				// fails and a full 1000 is copied.
 				int copySize = (i + 1000 > data.Length ? data.Length % 1000 : 1000);
-				byte[] tempData = new byte[copySize];
-				Array.Copy(data, i, tempData, 0, copySize);
+				byte[] chunkData = new byte[copySize];
+				Array.Copy(data, i, chunkData, 0, copySize);
 				// SortedList.Add throws if a chunk already starts at this key, so callers must
 				// first remove or move chunks that would collide.
-				hexChunks_.Add(offset + i, new HexChunk(offset + i, tempData));
+				hexChunks_.Add(offset + i, new HexChunk(offset + i, chunkData));
 				i += copySize;
 			}
 		}
@@ -93,13 +93,13 @@ namespace PelreZo
 			int i = 0;
 			for (int chunkId = id; (chunkId < hexChunks_.Count) && (i < dataSize); chunkId++)
 			{
-				HexChunk hcTemp = hexChunks_.Values[chunkId];
-				byte[] tempData = hcTemp.Data;
+				HexChunk chunk = hexChunks_.Values[chunkId];
+				byte[] chunkData = chunk.Data;
 				// On the first chunk this is the position inside it; on later chunks it comes to
 				// zero, because i has grown by exactly the bytes before that chunk.
-				int copyStart = minOffset - hcTemp.Offset + i;
-				int copySize = dataSize - i > tempData.Length - copyStart ? tempData.Length - copyStart : dataSize - i;
-				Array.Copy(newdata, i, tempData, copyStart, copySize);
+				int copyStart = minOffset - chunk.Offset + i;
+				int copySize = dataSize - i > chunkData.Length - copyStart ? chunkData.Length - copyStart : dataSize - i;
+				Array.Copy(newdata, i, chunkData, copyStart, copySize);
 				i += copySize;
 			}
 			if (dataChanged_ != null)
@@ -124,11 +124,11 @@ namespace PelreZo
 			int cnt = 0;
 			for (int i = id; (i < hexChunks_.Count) && (cnt < len); i++)
 			{
-				HexChunk hcTemp = hexChunks_.Values[i];
-				byte[] tempData = hcTemp.Data;
-				int copyStart = minOffset - hcTemp.Offset + cnt;
-				int copySize = len - cnt > tempData.Length - copyStart ? tempData.Length - copyStart : len - cnt;
-				Array.Copy(tempData, copyStart, data, cnt, copySize);
+				HexChunk chunk = hexChunks_.Values[i];
+				byte[] chunkData = chunk.Data;
+				int copyStart = minOffset - chunk.Offset + cnt;
+				int copySize = len - cnt > chunkData.Length - copyStart ? chunkData.Length - copyStart : len - cnt;
+				Array.Copy(chunkData, copyStart, data, cnt, copySize);
 				cnt += copySize;
 			}
 			// Trims to the bytes actually copied, so a read past the end returns a shorter array,
@@ -162,9 +162,9 @@ namespace PelreZo
 			{
 				for (int i = hexChunks_.Count - 1; i >= id; i--)
 				{
-					HexChunk hcTemp = hexChunks_.Values[i];
-					byte[] data = hcTemp.Data;
-					int chunkOffset = hcTemp.Offset;
+					HexChunk chunk = hexChunks_.Values[i];
+					byte[] data = chunk.Data;
+					int chunkOffset = chunk.Offset;
 					hexChunks_.RemoveAt(i);
 					InsertInChunks(chunkOffset + offset, data);
 				}
@@ -173,9 +173,9 @@ namespace PelreZo
 			{
 				for (int i = id; i < hexChunks_.Count; i++)
 				{
-					HexChunk hcTemp = hexChunks_.Values[i];
-					byte[] data = hcTemp.Data;
-					int chunkOffset = hcTemp.Offset;
+					HexChunk chunk = hexChunks_.Values[i];
+					byte[] data = chunk.Data;
+					int chunkOffset = chunk.Offset;
 					hexChunks_.RemoveAt(i);
 					InsertInChunks(chunkOffset + offset, data);
 				}
@@ -199,21 +199,21 @@ namespace PelreZo
 					dataChanged_(this, new DataChangedEventArgs(true));
 				return;
 			}
-			HexChunk hcTemp = hexChunks_.Values[id];
-			byte[] originalData = hcTemp.Data;
-			byte[] tempData = hcTemp.Data;
+			HexChunk chunk = hexChunks_.Values[id];
+			byte[] originalData = chunk.Data;
+			byte[] headData = chunk.Data;
 			int off = 0;
 			int insertSize = data.Length;
 			// When the insert falls inside a chunk, that chunk keeps only its head, and its tail
 			// is put back after the new data.
-			if (hcTemp.Offset != offset)
+			if (chunk.Offset != offset)
 			{
-				tempData = new byte[offset - hcTemp.Offset];
-				off = tempData.Length;
-				insertSize += originalData.Length - tempData.Length;
-				Array.Copy(originalData, 0, tempData, 0, tempData.Length);
+				headData = new byte[offset - chunk.Offset];
+				off = headData.Length;
+				insertSize += originalData.Length - headData.Length;
+				Array.Copy(originalData, 0, headData, 0, headData.Length);
 				hexChunks_.RemoveAt(id);
-				InsertInChunks(hcTemp.Offset, tempData);
+				InsertInChunks(chunk.Offset, headData);
 				// Later chunks move first so the keys for the new data and tail are free when they
 				// are added.
 				MoveChunks(id + 1, data.Length);
@@ -249,35 +249,35 @@ namespace PelreZo
 			// visit.
 			for (int i = hexChunks_.Count - 1; i >= id; i--)
 			{
-				HexChunk hcTemp = hexChunks_.Values[i];
+				HexChunk chunk = hexChunks_.Values[i];
 				// A chunk is touched when it lies wholly inside the range or holds the range's
 				// end.
-				if (((hcTemp.Offset >= offset) && (hcTemp.Offset + hcTemp.Length <= offset + dataLength))
-					|| (((offset + dataLength) > hcTemp.Offset) && ((offset + dataLength) <= hcTemp.Offset + hcTemp.Length)))
+				if (((chunk.Offset >= offset) && (chunk.Offset + chunk.Length <= offset + dataLength))
+					|| (((offset + dataLength) > chunk.Offset) && ((offset + dataLength) <= chunk.Offset + chunk.Length)))
 				{
-					int hCOffset = hcTemp.Offset;
-					int hCLength = hcTemp.Data.Length;
+					int chunkOffset = chunk.Offset;
+					int chunkLength = chunk.Data.Length;
 					// startShift is the head kept before the deletion; endShift is the tail kept
 					// after it.
-					int startShift	= offset < hCOffset ? 0 : offset - hCOffset;
-					int endShift	= offset + dataLength < hCOffset + hCLength ? hCOffset + hCLength - (offset + dataLength) : 0;
+					int startShift	= offset < chunkOffset ? 0 : offset - chunkOffset;
+					int endShift	= offset + dataLength < chunkOffset + chunkLength ? chunkOffset + chunkLength - (offset + dataLength) : 0;
 					if (endShift < 0)
 						return;
 					byte[] data = new byte[startShift + endShift];
-					Array.Copy(hcTemp.Data, 0, data, 0, startShift);
-					Array.Copy(hcTemp.Data, hcTemp.Data.Length - endShift, data, startShift, endShift);
+					Array.Copy(chunk.Data, 0, data, 0, startShift);
+					Array.Copy(chunk.Data, chunk.Data.Length - endShift, data, startShift, endShift);
 					hexChunks_.RemoveAt(i);
 					if (data.Length != 0)
 					{
-						InsertInChunks(hCOffset, data);
-						MoveChunks(i + 1, data.Length - hCLength);
+						InsertInChunks(chunkOffset, data);
+						MoveChunks(i + 1, data.Length - chunkLength);
 					}
 					else
 					{
-						MoveChunks(i, data.Length - hCLength);
+						MoveChunks(i, data.Length - chunkLength);
 					}
 					// Shrinks the range still to delete by the bytes taken from this chunk.
-					dataLength -= hCLength - (startShift + endShift);
+					dataLength -= chunkLength - (startShift + endShift);
 				}
 			}
 			if (dataChanged_ != null)
@@ -297,23 +297,23 @@ namespace PelreZo
 			
 			for (int i = idx; i < hexChunks_.Count; i++)
 			{
-				HexChunk hcTemp = hexChunks_.Values[i];
-				byte[] chunk = hcTemp.Data;
-				for (int j = 0; j < chunk.Length; j++)
+				HexChunk chunk = hexChunks_.Values[i];
+				byte[] chunkData = chunk.Data;
+				for (int j = 0; j < chunkData.Length; j++)
 				{
 					if (i == idx && j == 0)
-						j += fromOffset - hcTemp.Offset;
-					if (findData[0] == chunk[j])
+						j += fromOffset - chunk.Offset;
+					if (findData[0] == chunkData[j])
 					{
 						// The bytes are read through GetData, so a pattern split across two chunks
 						// is found.
-						byte[] candidate = GetData(hcTemp.Offset + j, findData.Length);
+						byte[] candidate = GetData(chunk.Offset + j, findData.Length);
 						for (int k = 0; k < candidate.Length; k++)
 						{
 							if (findData[k] != candidate[k])
 								break;
 							if (findData[k] == candidate[k] && k == findData.Length - 1)
-								return hcTemp.Offset + j;
+								return chunk.Offset + j;
 						}
 					}
 				}
@@ -327,20 +327,20 @@ namespace PelreZo
 		/// </summary>
 		public int Replace(byte[] findData, byte[] repData, int fromOffset)
 		{
-			int id = Find(findData, fromOffset);
-			if (id != -1)
+			int offset = Find(findData, fromOffset);
+			if (offset != -1)
 			{
 				if (repData.Length == findData.Length)
-					ChangeData(id, repData);
+					ChangeData(offset, repData);
 				else
 				{
-					DeleteData(id, findData.Length);
-					InsertData(id, repData);
+					DeleteData(offset, findData.Length);
+					InsertData(offset, repData);
 				}
 			}
 			else
 				return -1;
-			return id;
+			return offset;
 		}
 		
 		event EventHandler<DataChangedEventArgs> dataChanged_;
