@@ -59,9 +59,9 @@ namespace PelreZo
                 // be placed on a hidden view.
                 activeView_ = value;
                 Refresh();
-                if (_ActiveViewChanged != null)
+                if (activeViewChanged_ != null)
                 {
-                    _ActiveViewChanged(this, new EventArgs());
+                    activeViewChanged_(this, new EventArgs());
                 }
             }
         }
@@ -86,9 +86,9 @@ namespace PelreZo
                 // The line length changes the scroll range, which clamps the first line.
                 updateScrollBar();
                 Refresh();
-                if (_BytesPerLineChanged != null)
+                if (bytesPerLineChanged_ != null)
                 {
-                    _BytesPerLineChanged(this, new EventArgs());
+                    bytesPerLineChanged_(this, new EventArgs());
                 }
             }
         }
@@ -116,9 +116,9 @@ namespace PelreZo
                 updateScrollBar();
                 hexModel_.DataChanged += new EventHandler<DataChangedEventArgs>(hexModel__DataChanged);
                 Refresh();
-                if (_HexModelChanged != null)
+                if (hexModelChanged_ != null)
                 {
-                    _HexModelChanged(this, new EventArgs());
+                    hexModelChanged_(this, new EventArgs());
                 }
             }
         }
@@ -137,9 +137,9 @@ namespace PelreZo
             {
                 readOnly_ = value;
                 Refresh();
-                if (_ReadOnlyChanged != null)
+                if (readOnlyChanged_ != null)
                 {
-                    _ReadOnlyChanged(this, new EventArgs());
+                    readOnlyChanged_(this, new EventArgs());
                 }
             }
         }
@@ -160,9 +160,9 @@ namespace PelreZo
             {
                 selectionLength_ = value;
                 Refresh();
-                if (_SelectionChanged != null)
+                if (selectionChanged_ != null)
                 {
-                    _SelectionChanged(this, new EventArgs());
+                    selectionChanged_(this, new EventArgs());
                 }
             }
         }
@@ -186,9 +186,9 @@ namespace PelreZo
                 }
                 selectionStart_ = value;
                 Refresh();
-                if (_SelectionChanged != null)
+                if (selectionChanged_ != null)
                 {
-                    _SelectionChanged(this, new EventArgs());
+                    selectionChanged_(this, new EventArgs());
                 }
             }
         }
@@ -214,9 +214,9 @@ namespace PelreZo
                 hexView_ = value;
                 updateHexViewHandlers();
                 Refresh();
-                if (_HexViewChanged != null)
+                if (hexViewChanged_ != null)
                 {
-                    _HexViewChanged(this, new EventArgs());
+                    hexViewChanged_(this, new EventArgs());
                 }
             }
         }
@@ -239,9 +239,9 @@ namespace PelreZo
                 addressView_ = value;
                 updateAddressViewHandlers();
                 Refresh();
-                if (_AddressViewChanged != null)
+                if (addressViewChanged_ != null)
                 {
-                    _AddressViewChanged(this, new EventArgs());
+                    addressViewChanged_(this, new EventArgs());
                 }
             }
         }
@@ -264,9 +264,9 @@ namespace PelreZo
                 asciiView_ = value;
                 updateAsciiViewHandlers();
                 Refresh();
-                if (_AsciiViewChanged != null)
+                if (asciiViewChanged_ != null)
                 {
-                    _AsciiViewChanged(this, new EventArgs());
+                    asciiViewChanged_(this, new EventArgs());
                 }
             }
         }
@@ -355,11 +355,11 @@ namespace PelreZo
         {
             add
             {
-                _ValueChanged += value;
+                valueChanged_ += value;
             }
             remove
             {
-                _ValueChanged -= value;
+                valueChanged_ -= value;
             }
         }
 
@@ -371,11 +371,11 @@ namespace PelreZo
         {
             add
             {
-                _SelectionChanged += value;
+                selectionChanged_ += value;
             }
             remove
             {
-                _SelectionChanged -= value;
+                selectionChanged_ -= value;
             }
         }
 
@@ -387,11 +387,11 @@ namespace PelreZo
         {
             add
             {
-                _ActiveViewChanged += value;
+                activeViewChanged_ += value;
             }
             remove
             {
-                _ActiveViewChanged -= value;
+                activeViewChanged_ -= value;
             }
         }
 
@@ -403,11 +403,11 @@ namespace PelreZo
         {
             add
             {
-                _BytesPerLineChanged += value;
+                bytesPerLineChanged_ += value;
             }
             remove
             {
-                _BytesPerLineChanged -= value;
+                bytesPerLineChanged_ -= value;
             }
         }
 
@@ -419,11 +419,11 @@ namespace PelreZo
         {
             add
             {
-                _HexModelChanged += value;
+                hexModelChanged_ += value;
             }
             remove
             {
-                _HexModelChanged -= value;
+                hexModelChanged_ -= value;
             }
         }
 
@@ -435,11 +435,11 @@ namespace PelreZo
         {
             add
             {
-                _ReadOnlyChanged += value;
+                readOnlyChanged_ += value;
             }
             remove
             {
-                _ReadOnlyChanged -= value;
+                readOnlyChanged_ -= value;
             }
         }
 
@@ -451,11 +451,11 @@ namespace PelreZo
         {
             add
             {
-                _HexViewChanged += value;
+                hexViewChanged_ += value;
             }
             remove
             {
-                _HexViewChanged -= value;
+                hexViewChanged_ -= value;
             }
         }
 
@@ -467,11 +467,11 @@ namespace PelreZo
         {
             add
             {
-                _AddressViewChanged += value;
+                addressViewChanged_ += value;
             }
             remove
             {
-                _AddressViewChanged -= value;
+                addressViewChanged_ -= value;
             }
         }
 
@@ -483,11 +483,11 @@ namespace PelreZo
         {
             add
             {
-                _AsciiViewChanged += value;
+                asciiViewChanged_ += value;
             }
             remove
             {
-                _AsciiViewChanged -= value;
+                asciiViewChanged_ -= value;
             }
         }
 
@@ -615,15 +615,15 @@ namespace PelreZo
         private const string DEFAULT_FONT_NAME = "Courier New";
         private const int DEFAULT_FONT_SIZE = 8;
 
-        private EventHandler<EventArgs> _ValueChanged;
-        private EventHandler<EventArgs> _SelectionChanged;
-        private EventHandler<EventArgs> _ActiveViewChanged;
-        private EventHandler<EventArgs> _BytesPerLineChanged;
-        private EventHandler<EventArgs> _HexModelChanged;
-        private EventHandler<EventArgs> _ReadOnlyChanged;
-        private EventHandler<EventArgs> _HexViewChanged;
-        private EventHandler<EventArgs> _AddressViewChanged;
-        private EventHandler<EventArgs> _AsciiViewChanged;
+        private EventHandler<EventArgs> valueChanged_;
+        private EventHandler<EventArgs> selectionChanged_;
+        private EventHandler<EventArgs> activeViewChanged_;
+        private EventHandler<EventArgs> bytesPerLineChanged_;
+        private EventHandler<EventArgs> hexModelChanged_;
+        private EventHandler<EventArgs> readOnlyChanged_;
+        private EventHandler<EventArgs> hexViewChanged_;
+        private EventHandler<EventArgs> addressViewChanged_;
+        private EventHandler<EventArgs> asciiViewChanged_;
 
         private Font font_ = new Font(DEFAULT_FONT_NAME, DEFAULT_FONT_SIZE);
         private int bytesPerLine_ = 16;
@@ -737,9 +737,9 @@ namespace PelreZo
                     hexModel_.ChangeData(caretByteStart / CHARACTERS_PER_BYTE, new byte[] { (byte)e.KeyChar });
                     // The model's own DataChanged event has already caused a repaint by this
                     // point.
-                    if (_ValueChanged != null)
+                    if (valueChanged_ != null)
                     {
-                        _ValueChanged(this, new EventArgs());
+                        valueChanged_(this, new EventArgs());
                     }
                     //Move selection cursor
                     selectionStart_ = caretByteStart + CHARACTERS_PER_BYTE;
@@ -753,9 +753,9 @@ namespace PelreZo
                         firstLine_++;
                         verticalScrollBar.Value += 1;
                     }
-                    if (_SelectionChanged != null)
+                    if (selectionChanged_ != null)
                     {
-                        _SelectionChanged(this, new EventArgs());
+                        selectionChanged_(this, new EventArgs());
                     }
 
                     //Refresh
@@ -799,9 +799,9 @@ namespace PelreZo
 
                         //Update data
                         hexModel_.ChangeData((selectionStart_ + selectionLength_) / CHARACTERS_PER_BYTE, new byte[] { (byte)toBeSaved });
-                        if (_ValueChanged != null)
+                        if (valueChanged_ != null)
                         {
-                            _ValueChanged(this, new EventArgs());
+                            valueChanged_(this, new EventArgs());
                         }
 
                         //Move selection cursor
@@ -813,9 +813,9 @@ namespace PelreZo
                             firstLine_++;
                             verticalScrollBar.Value += 1;
                         }
-                        if (_SelectionChanged != null)
+                        if (selectionChanged_ != null)
                         {
-                            _SelectionChanged(this, new EventArgs());
+                            selectionChanged_(this, new EventArgs());
                         }
                         Refresh();
                     }
@@ -1051,9 +1051,9 @@ namespace PelreZo
             // This is called to restart the caret blink and recompute the scroll range; no data
             // has changed. SelectionChanged is raised even for keys that were not handled.
             DataChanged(false);
-            if (_SelectionChanged != null)
+            if (selectionChanged_ != null)
             {
-                _SelectionChanged(this, new EventArgs());
+                selectionChanged_(this, new EventArgs());
             }
             Refresh();
         }
@@ -1124,9 +1124,9 @@ namespace PelreZo
 
                 selectionLength_ = 0;
 
-                if (_SelectionChanged != null)
+                if (selectionChanged_ != null)
                 {
-                    _SelectionChanged(this, new EventArgs());
+                    selectionChanged_(this, new EventArgs());
                 }
                 Refresh();
             }
@@ -1232,9 +1232,9 @@ namespace PelreZo
                     verticalScrollBar.Value -= 1;
                 }
 
-                if (_SelectionChanged != null)
+                if (selectionChanged_ != null)
                 {
-                    _SelectionChanged(this, new EventArgs());
+                    selectionChanged_(this, new EventArgs());
                 }
                 Refresh();
             }
