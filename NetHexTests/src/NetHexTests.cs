@@ -10,14 +10,14 @@ namespace NetHexTests {
     /// [SetUp] is not applied outside the NUnit runner, so setup has to be called by hand first.
     /// </summary>
     public static void Main(string[] args) {
-      DefaultHexModelTests x = new DefaultHexModelTests();
+      ChunkHexModelTests x = new ChunkHexModelTests();
       x.setup();
       x.ComplicatedTest();
     }
   }
 
   [TestFixture]
-  public class DefaultHexModelTests {
+  public class ChunkHexModelTests {
     ChunkHexModel m;
     ASCIIEncoding ascii;
     
